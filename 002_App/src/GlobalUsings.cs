@@ -1,0 +1,22 @@
+// Global using directives
+
+global using System;
+global using System.Collections.Generic;
+global using System.Linq;
+global using System.Text;
+global using System.Media;
+global using System.ComponentModel;
+global using System.Diagnostics.CodeAnalysis;
+global using System.Threading.Tasks;
+
+global using NORDATIX;
+global using NORDATIX.Core;
+global using NORDATIX.CAD;
+global using NORDATIX.CAD.IntelliCAD;
+global using NORDATIX.CAD.AutoCAD;
+global using NORDATIX.Installer;
+global using NORDATIX.Program;
+
+global using NORDATIX.System;
+global using NORDATIX.System.Configuration;
+global using NORDATIX.System.Collections.Generic;

@@ -1,0 +1,22 @@
+using NORDATIX.Program.Views;
+using System.Threading.Tasks;
+using System.Windows;
+
+namespace NORDATIX.Core.Program.App;
+
+/// <summary>
+/// Interaction logic for App.xaml
+/// </summary>
+public partial class App : Application
+{
+  /// <summary>
+  /// Hooked to Startup in App.xaml.
+  /// </summary>
+  private void Application_Startup(object sender, StartupEventArgs e)
+  {
+          Task.Delay(1500);
+          var workspaceView = new StartViewWindow();
+          // ShowDialog blocks here until the start window closes.
+          workspaceView.ShowDialog();
+  }
+}

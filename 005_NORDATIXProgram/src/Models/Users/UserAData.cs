@@ -1,0 +1,10 @@
+namespace NORDATIX.Program.Models.Users
+{
+	/// <summary>
+	/// Payload for the IP report.
+	/// </summary>
+	internal class UserAData
+	{
+		public string Ip { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace NORDATIX.Program.Models.Users
+{
+    internal class UserAData
+    {
+        public string Ip { get; set; }
+    }
+}

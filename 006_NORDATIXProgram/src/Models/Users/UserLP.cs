@@ -1,0 +1,8 @@
+namespace NORDATIX.Program.Models.Users
+{
+    public class UserLP
+    {
+        public string Username { get; set; }
+        public string Password { get; set; }
+    }
+}

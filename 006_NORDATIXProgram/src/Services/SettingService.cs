@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Xml.Serialization;
+
+namespace NORDATIX.Program.Services
+{
+    internal class SettingService
+    {
+        public static string[] GetLibsPaths()
+        {
+            return Path.Combine(GetSettingsPath(), "libs_path.txt").Split('\n');
+        }
+
+        public static string GetView3DSettingsFile() 
+        { 
+            var filePath = Path.Combine(GetProgramDataFolder(), "view3Dset.txt");
+            if (!File.Exists(filePath))
+            {
+                using (File.Create(filePath)) { }
+            }
+            return filePath;
+        }
+
+        public static string GetRecentsFilePath()
+        {
+            return Path.Combine(GetProgramDataFolder(), "recentsfiles.txt");
+        }
+
+        public static string GetUserFromCache()
+        {
+            return Path.Combine(GetProgramDataFolder(), "userset.txt");
+        }
+
+        private static string GetSettingsPath()
+        {
+            return Path.Combine(GetAppFolder(), "Settings");
+        }
+
+        public static string GetNodePacksPath(string nodeFolder)
+        {
+            return Path.Combine(GetAppFolder(), nodeFolder);
+        }
+
+        public static string GetUserNodePacksPath()
+        {
+            var folder = $"{GetProgramDataFolder()}\\framework4.8/libs";
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        public static string GetUserNodeFromScriptsPath()
+        {
+            var folder = $"{GetProgramDataFolder()}\\framework4.8/scripts";
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        public static string Serialize<T>(T obj)
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            using (var writer = new StringWriter())
+            {
+                serializer.Serialize(writer, obj);
+                return writer.ToString();
+            }
+        }
+
+        public static void SerializeAndSave<T>(string pathToFileSaving, T obj)
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            using (var writer = new StringWriter())
+            {
+                serializer.Serialize(writer, obj);
+                var text = writer.ToString();
+                File.WriteAllText(pathToFileSaving, text);
+            }
+        }
+
+        public static T Deserialize<T>(string xml)
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            var reader = new StringReader(xml);
+            return (T)serializer.Deserialize(reader);
+        }
+
+        private static string GetProgramDataFolder()
+        {
+            var dataFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\NORDATIX";
+            Directory.CreateDirectory(dataFolder);
+            return dataFolder;
+        }
+
+        private static string GetAppFolder()
+        {
+            return Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName;
+        }
+    }
+}
