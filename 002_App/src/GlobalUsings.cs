@@ -11,12 +11,4 @@ global using System.Threading.Tasks;
 
 global using NORDATIX;
 global using NORDATIX.Core;
-global using NORDATIX.CAD;
-global using NORDATIX.CAD.IntelliCAD;
-global using NORDATIX.CAD.AutoCAD;
-global using NORDATIX.Installer;
 global using NORDATIX.Program;
-
-global using NORDATIX.System;
-global using NORDATIX.System.Configuration;
-global using NORDATIX.System.Collections.Generic;

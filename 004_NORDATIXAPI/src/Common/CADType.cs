@@ -8,5 +8,7 @@ public enum CADType
     None,
     Revit,
     Nanocad,
-    Renga
+    Renga,
+    Any,
+    Rhino
 }

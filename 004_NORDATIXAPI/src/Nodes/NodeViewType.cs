@@ -9,4 +9,7 @@ public enum NodeViewType
     Data,
     ThreeD,
     Modifier,
+    Simple,
+    NoResults,
+    Hide,
 }

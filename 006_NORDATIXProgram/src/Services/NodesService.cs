@@ -1,7 +1,6 @@
 using Microsoft.Win32;
 using NORDATIX.API.Nodes;
 using NORDATIX.Program.Models.Nodes;
-using NORDATIX.Program.ViewModels.Commands;
 using NORDATIX.Program.ViewModels.Nodes;
 using NORDATIX.Program.Views.Components;
 using NORDATIX.Program.Views.Components.Code;

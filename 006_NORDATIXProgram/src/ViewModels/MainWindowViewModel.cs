@@ -1,6 +1,4 @@
-using ICSharpCode.AvalonEdit;
 using Microsoft.Win32;
-using NORDATIX.API.Codes;
 using NORDATIX.API.Common;
 using NORDATIX.API.Nodes;
 using NORDATIX.Program.Models;
@@ -18,7 +16,6 @@ using System.Windows.Threading;
 using NORDATIX.Program.Models.Nodes;
 using System.Windows.Input;
 using System.ComponentModel;
-using NORDATIX.Program.CodeEditor;
 
 namespace NORDATIX.Program.ViewModels
 {

@@ -5,7 +5,6 @@ using NORDATIX.Program.Models.Changes;
 using NORDATIX.Program.Models.Nodes;
 using NORDATIX.Program.Models.UISetting;
 using NORDATIX.Program.Services;
-using NORDATIX.Program.Services.Logger;
 using NORDATIX.Program.ViewModels.Nodes;
 using NORDATIX.Program.Views;
 using NORDATIX.Program.Views.Components.Code;

@@ -1,8 +1,6 @@
 using NORDATIX.API.Nodes;
 using NORDATIX.Program.ViewModels;
-using NORDATIX.Program.ViewModels.Base;
 using NORDATIX.Program.ViewModels.Nodes;
-using NORDATIX.Program.ViewModels.PortViewModels;
 using System;
 using System.Collections.Generic;
 using System.Windows;

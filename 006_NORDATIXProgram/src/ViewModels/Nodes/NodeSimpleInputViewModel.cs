@@ -3,7 +3,6 @@ using NORDATIX.Program.Models.Nodes;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using NORDATIX.Program.Extentions;
 
 namespace NORDATIX.Program.ViewModels.Nodes
 {

@@ -1,3 +1,4 @@
+using NORDATIX.API.Common;
 using NORDATIX.Program.Views;
 using System.Threading.Tasks;
 using System.Windows;
@@ -15,7 +16,7 @@ public partial class App : Application
   private void Application_Startup(object sender, StartupEventArgs e)
   {
           Task.Delay(1500);
-          var workspaceView = new StartViewWindow();
+          var workspaceView = new StartViewWindow(CADType.None);
           // ShowDialog blocks here until the start window closes.
           workspaceView.ShowDialog();
   }
