@@ -94,7 +94,7 @@ namespace NORDATIX.Program.Services
         /// ready when it executes. An upstream node is only entered when none of its own input
         /// slots is null.
         /// </summary>
-        private void RunInnerNodes(NodeItemViewModelBase nodeItemBase)
+        public void RunInnerNodes(NodeItemViewModelBase nodeItemBase)
         {
             foreach (var input in nodeItemBase.ViewInputs)
             {
@@ -113,7 +113,7 @@ namespace NORDATIX.Program.Services
         /// Same walk and the same skip rule as RunInnerNodes, so the reset reaches exactly the
         /// nodes that a run would execute.
         /// </summary>
-        private void ResetExecutedInnerNodes(NodeItemViewModelBase nodeItemBase)
+        public void ResetExecutedInnerNodes(NodeItemViewModelBase nodeItemBase)
         {
             foreach (var input in nodeItemBase.ViewInputs)
             {

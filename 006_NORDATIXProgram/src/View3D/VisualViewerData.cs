@@ -365,6 +365,20 @@ namespace NORDATIX.Program.View3D
             UpdateView = true;
         }
 
+        /// <summary>
+        /// The profile is moved from point to point along the path, each copy from the one before,
+        /// and the copies are joined as one transition.
+        /// </summary>
+        public void AddTransitionTo3D(Guid elementId, Figure profile, Polyline path)
+        {
+            var profiles = new List<Figure>();
+            foreach (var point in path.Points)
+            {
+                profiles.Add((profiles.LastOrDefault() ?? profile).MoveToPoint(point));
+            }
+            AddTransitionTo3D(elementId, profiles);
+        }
+
         public Object3D CreateExtrusion(Figure figure, XYZ direction, double length)
         {
             var object3D = new Object3D(figure.GetArea() * length);

@@ -1,5 +1,6 @@
 using NORDATIX.API.Nodes;
 using NORDATIX.Program.Models.Nodes;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -16,6 +17,38 @@ namespace NORDATIX.Program.ViewModels.Nodes
         /// </summary>
         private List<(NodeItemViewModelBase node, NodeToSave info)> _projectNodes;
         private List<INodeWithInput> _allInputsNodes;
+
+        /// <summary>
+        /// One input port per inner node that the project's inputs list would show, in saved
+        /// order; _allInputsNodes keeps those inner nodes in the same order.
+        /// </summary>
+        public NodeFromProjectViewModel(INVPData context,
+                                        System.Windows.Controls.Panel nodePlacement,
+                                        NodeInfo nodeInfo,
+                                        List<(NodeItemViewModelBase node, NodeToSave info)> projectNodes,
+                                        Action<NodeInputViewModel> selectInput,
+                                        Action<NodeItemViewModelBase> selectOutput,
+                                        Action<NodeItemViewModelBase, NodeItemViewModelBase> actionAfterRecreation,
+                                        bool isPlaceOnView)
+            : base(context, nodePlacement, nodeInfo, selectInput, selectOutput, actionAfterRecreation, isPlaceOnView)
+        {
+            _context = context;
+            _projectNodes = projectNodes;
+            _allInputsNodes = projectNodes.Select(x => x.node)
+                .Where(x => x is INodeWithInput && x.CanBeShowedInInputs && x.ShowInInputs)
+                .Cast<INodeWithInput>().ToList();
+            foreach (var inputNode in _allInputsNodes)
+            {
+                ViewInputs.Add(new NodeInputFromNodeViewModel((NodeItemViewModelBase)inputNode,
+                    inputNode.GetInputValue()?.GetType() ?? typeof(object), nodePlacement));
+            }
+        }
+
+        public override NodeItemViewModelBase Copy()
+        {
+            return new NodeFromProjectViewModel(_context, NodePlacement, NodeInfo.Copy(), _projectNodes,
+                _selectInput, _selectOutput, _actionAfterRecreation, _isPlaceOnView);
+        }
 
 
         /// <summary>

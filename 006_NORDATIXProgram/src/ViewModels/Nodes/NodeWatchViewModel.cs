@@ -46,6 +46,18 @@ namespace NORDATIX.Program.ViewModels.Nodes
         public Visibility ListViewVisibility { get { if (WatchList != null) return Visibility.Visible; else return Visibility.Hidden; } }
         public Visibility StringViewVisibility { get { if (WatchList != null) return Visibility.Hidden; else return Visibility.Visible; } }
 
+        public NodeWatchViewModel(NodeInfo nodeInfo,
+                                  System.Windows.Controls.Panel nodePlacement,
+                                  Action<NodeInputViewModel> selectInput,
+                                  Action<NodeItemViewModelBase> selectOutput,
+                                  Action<NodeItemViewModelBase, NodeItemViewModelBase> actionAfterRecreation,
+                                  bool isPlaceOnView)
+            : base(nodeInfo, () => new NodeWatchView(), nodePlacement, isPlaceOnView,
+                 new List<NodeInputViewModel>() { new NodeInputViewModel("нод", typeof(object), nodePlacement) },
+                 selectInput, selectOutput, actionAfterRecreation)
+        {
+        }
+
         protected override void Execute()
         {
             var prevNode = ViewInputs.FirstOrDefault()?.InputNode;

@@ -1,6 +1,7 @@
 using NORDATIX.API.Geometry;
 using NORDATIX.API.Geometry.Interfaces;
 using NORDATIX.Program.View3D.Models.Shaders;
+using OpenTK.Graphics.OpenGL;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,6 +19,18 @@ namespace NORDATIX.Program.View3D.Models.Elements
         /// Поперечные рёбра фигур
         /// </summary>
         public List<Line> Edges { get; private set; } = new List<Line>();
+
+        public Extrusion3D(
+            Guid id,
+            List<Figure> profiles,
+            XYZ viewPoint,
+            ICamera camera,
+            ShaderFactory shaderFactory)
+            : base(id, viewPoint, PrimitiveType.Triangles, MeshGenerator.CreateExtrusion(profiles), ShaderFactory.PLACE_ELEMENT_SHADER_NAME, shaderFactory.ExtrusionColor, camera, shaderFactory)
+        {
+            Profiles = profiles;
+            FullEdges(profiles);
+        }
 
         /// <summary>
         /// Собрать рёбра фигур
