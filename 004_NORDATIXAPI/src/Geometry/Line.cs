@@ -40,10 +40,10 @@ public class Line : IViewElement, IOffsetable, IRotatable, IScalable
     public Line RotateAroundPoint(XYZ axis, XYZ point, double angle)
     {
         // Apply rotation to each vertex
-        var v1 = XYZ.RotateAroundAxis(point - Start, axis, angle);
+        var v1 = XYZ.RotateAroundAxis(Start - point, axis, angle);
         var newStart = point + v1;
 
-        var v2 = XYZ.RotateAroundAxis(point - End, axis, angle);
+        var v2 = XYZ.RotateAroundAxis(End - point, axis, angle);
         var newEnd = point + v2;
 
         return new Line(newStart, newEnd);
