@@ -9,7 +9,7 @@ namespace NORDATIX.Program.Services
     {
         public static string[] GetLibsPaths()
         {
-            return Path.Combine(GetSettingsPath(), "libs_path.txt").Split('\n');
+            return File.ReadAllLines(Path.Combine(GetSettingsPath(), "libs_path.txt"));
         }
 
         public static string GetView3DSettingsFile() 
