@@ -88,7 +88,7 @@ namespace NORDATIX.Program.Services
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message);
+                CommonViewService.ShowMessage(ex.Message);
             }
             return project;
         }
