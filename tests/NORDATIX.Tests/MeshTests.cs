@@ -1,0 +1,39 @@
+using NORDATIX.API.Geometry;
+using NORDATIX.Program.View3D.Models;
+using Xunit;
+
+namespace NORDATIX.Tests;
+
+/// <summary>
+/// Meshes for the 3D viewer: triangles carry six floats a vertex, spheres three.
+/// </summary>
+public class MeshTests
+{
+    private static XYZ P(double x, double y, double z = 0) => new XYZ(x, y, z);
+
+    private static Figure Square(double z) => Polygon.Create(new[] { P(0, 0, z), P(1, 0, z), P(1, 1, z), P(0, 1, z) });
+
+    [Fact]
+    public void MeshCounts_FollowTheInput()
+    {
+        // A fan of n - 2 triangles, each with its own three vertices.
+        var polygon = MeshGenerator.CreatePolygon(Square(0).GetPoints());
+        Assert.Equal(2 * 3 * 6, polygon.Vertices.Length);
+        Assert.Equal(Enumerable.Range(0, 6), polygon.Indices);
+
+        // Both caps (2 triangles each) and four walls (2 triangles each).
+        var extrusion = MeshGenerator.CreateExtrusion(new List<Figure> { Square(0), Square(300) });
+        Assert.Equal(12 * 3 * 6, extrusion.Vertices.Length);
+        Assert.Equal(Enumerable.Range(0, 36), extrusion.Indices);
+
+        var sphere = MeshGenerator.GenerateSphere(2, 4, P(304.8, 609.6, 914.4));
+        Assert.Equal(5 * 5 * 3, sphere.Vertices.Length);
+        Assert.Equal(4 * 4 * 6, sphere.Indices.Length);
+        Assert.Equal(new[] { 1d, 5d, 2d }, sphere.Vertices.Take(3).Select(v => Math.Round(v, 4)));
+
+        // Millimetres become feet, with Y and Z swapped.
+        var line = MeshGenerator.CreateLine(XYZ.Zero, P(304.8, 609.6, 914.4));
+        Assert.Equal(new[] { 1d, 3d, 2d }, line.Vertices.Skip(6).Take(3).Select(v => Math.Round(v, 4)));
+        Assert.Equal(new[] { 0, 1 }, line.Indices);
+    }
+}
