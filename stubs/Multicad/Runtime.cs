@@ -1,4 +1,4 @@
-// Stand-in for nanoCAD's managed API (Multicad): only the attributes and flags that
+// Stand-in for nanoCAD's managed API (assembly mapimgd): only the attributes and flags that
 // 001_NORDATIXNanocad uses. nanoCAD itself supplies the real assembly when it loads the plug-in.
 using System;
 
