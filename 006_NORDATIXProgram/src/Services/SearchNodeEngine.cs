@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows;
+using System.Windows.Threading;
 
 namespace NORDATIX.Program.Services
 {
@@ -23,6 +23,9 @@ namespace NORDATIX.Program.Services
         private List<NodeInfo> _allNodeInfos = new List<NodeInfo>();
 
         private Action<ObservableCollection<INodeItemFolder>> _setNewResult;
+
+        // The dispatcher of the thread that creates the engine; a CAD host may have no WPF Application.
+        private Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
 
         public SearchNodeEngine(
             ObservableCollection<INodeItemFolder> source,
@@ -123,7 +126,7 @@ namespace NORDATIX.Program.Services
             {
                 if (item.Name.ToLower().Contains(name))
                 {
-                    Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                    _dispatcher.BeginInvoke(new Action(() =>
                     {
                         AddItems(item, result, name);
                     }));
