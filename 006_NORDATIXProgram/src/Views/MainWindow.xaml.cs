@@ -131,9 +131,9 @@ namespace NORDATIX.Program.Views
 				}
 			}
 
-			// Only a press on the empty viewer, not on a node or other child, starts box
+			// Only a left press on the empty canvas, not on a node or other child, starts box
 			// selection.
-			if (e.Source is ScrollViewer)
+			if (e.ChangedButton == MouseButton.Left && e.Source == NodesPlacement)
 			{
 				NodesPlacement_MouseLeftButtonDown(sender, e);
 			}
