@@ -751,7 +751,7 @@ namespace NORDATIX.Program.ViewModels
         {
             return () =>
             {
-                var lastNodes = _allPlacedViewNodes.Where(x => x.NextNodes.Count == 0);
+                var lastNodes = _allPlacedViewNodes.Where(x => !x.IsRemoved && x.NextNodes.Count == 0);
                 if (lastNodes.Any())
                 {
                     Context.ClearScene();
@@ -875,7 +875,7 @@ namespace NORDATIX.Program.ViewModels
         public ObservableCollection<ModelView<NodeSpaceMode>> NodeSpaceModeSource => _nodeSpaceModeSource;
 
         public List<NodeItemViewModelBase> AllInputsNodes => _allPlacedViewNodes
-            .Where(x => x.CanBeShowedInInputs && x.ShowInInputs)
+            .Where(x => !x.IsRemoved && x.CanBeShowedInInputs && x.ShowInInputs)
             .OrderBy(x => x.Name)
             .ToList();
 
@@ -1073,6 +1073,10 @@ namespace NORDATIX.Program.ViewModels
                 _lastCreatedNode = null;
                 Context.ClearScene();
                 ConsoleView.Clear();
+                _changesBack.Clear();
+                _changesForward.Clear();
+                CanGoBack = false;
+                CanGoForward = false;
             }
 
             var project = _projectService.LoadProject(Path);
@@ -1232,6 +1236,10 @@ namespace NORDATIX.Program.ViewModels
             }
 
             _allPlacedViewNodes.Clear();
+            _changesBack.Clear();
+            _changesForward.Clear();
+            CanGoBack = false;
+            CanGoForward = false;
             Context.ClearScene();
             ConsoleView.Clear();
             Path = string.Empty;
