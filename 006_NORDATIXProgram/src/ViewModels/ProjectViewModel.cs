@@ -959,6 +959,10 @@ namespace NORDATIX.Program.ViewModels
             {
                 try
                 {
+                    if (!Id.HasValue)
+                    {
+                        Id = Guid.NewGuid();
+                    }
                     var user = await _userService.SetProjectCodeHide(Id.Value, _currentUser.User);
                     _currentUser.Balance = user.Balance;
                     SaveProject(true);
@@ -1092,6 +1096,8 @@ namespace NORDATIX.Program.ViewModels
             IsCodeHide = project.IsCodeHide;
             Is3DOpen = project.Is3DOpen ?? true;
             UISetting = project.UserUISetting;
+            // The two setters above mark the project changed; a project just loaded is not.
+            NeedToSave = false;
             var workViewSet = project.WorkPlaceSetting;
 
             _nodePlacement.Visibility = Visibility.Hidden;
@@ -1154,8 +1160,12 @@ namespace NORDATIX.Program.ViewModels
                 OffsetY = _mainWindow.scrollViewer.VerticalOffset
             };
 
-            Path = _projectService.SaveProject(Id.Value, AuthorId, IsCodeHide, Is3DOpen, _allPlacedViewNodes, UISetting, viewSetting, Path);
-            NeedToSave = false;
+            var savedPath = _projectService.SaveProject(Id.Value, AuthorId, IsCodeHide, Is3DOpen, _allPlacedViewNodes, UISetting, viewSetting, Path);
+            if (!string.IsNullOrEmpty(savedPath))
+            {
+                Path = savedPath;
+                NeedToSave = false;
+            }
             UpdateViewSettings(_currentUser);
         }
 
