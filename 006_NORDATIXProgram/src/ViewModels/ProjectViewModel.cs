@@ -416,6 +416,7 @@ namespace NORDATIX.Program.ViewModels
                     savedNode.NodeInfo.Folder = infoNode.Folder;
                     savedNode.NodeInfo.ViewType = infoNode.ViewType;
                     savedNode.NodeInfo.PathAssembly = infoNode.PathAssembly;
+                    savedNode.NodeInfo.ManifestFolder = infoNode.ManifestFolder;
 
                     var node = _nodesService.CreateNodeVM(savedNode.NodeInfo, Context,
                         _nodePlacement, savedNode.ShowInInputs.GetValueOrDefault(),

@@ -15,7 +15,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
     /// </summary>
     internal class NodeConsoleLogViewModel : NodeItemViewModelBase
     {
-        private string _inputValue;
+        private string _inputValue = string.Empty;
 
         public string InputValue
         {

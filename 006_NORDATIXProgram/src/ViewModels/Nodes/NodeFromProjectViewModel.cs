@@ -93,12 +93,17 @@ namespace NORDATIX.Program.ViewModels.Nodes
 
         /// <summary>
         /// Input results are applied to the inner input nodes by position, so the count must not
-        /// exceed the number of inner input nodes.
+        /// exceed the number of inner input nodes. A null result, from an unwired port, leaves that
+        /// inner node's own value.
         /// </summary>
         private NodeResult RunFunc(List<NodeResult> inputsToFunc)
         {
             for (int i = 0; i < inputsToFunc.Count; i++)
             {
+                if (inputsToFunc[i] == null)
+                {
+                    continue;
+                }
                 _allInputsNodes[i].SetInputValue(inputsToFunc[i].Value);
                 _allInputsNodes[i].SetNewResult(inputsToFunc[i].Value);
             }

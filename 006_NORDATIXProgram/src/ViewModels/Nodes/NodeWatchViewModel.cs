@@ -65,18 +65,19 @@ namespace NORDATIX.Program.ViewModels.Nodes
             Result = prevNode?.Result;
 
             // Strings are enumerable but shown as text, not as a tree of characters.
-            if (Result?.ValueType != typeof(string))
+            var result = Result?.Value;
+            if (Result?.ValueType != typeof(string) && result is IEnumerable list)
             {
-                var result = Result?.Value;
-                if (result is IEnumerable list)
+                // The tree is built on a worker thread so large collections do not block the
+                // UI; WatchValue is set without waiting for it.
+                Task.Run(() =>
                 {
-                    // The tree is built on a worker thread so large collections do not block the
-                    // UI; WatchValue is set without waiting for it.
-                    Task.Run(() =>
-                    {
-                        return WatchList = CreateViewForLists(list);
-                    });
-                }
+                    return WatchList = CreateViewForLists(list);
+                });
+            }
+            else
+            {
+                WatchList = null;
             }
 
             WatchValue = Result?.ToString();
