@@ -5,7 +5,7 @@ using Xunit;
 namespace NORDATIX.Tests;
 
 /// <summary>
-/// Meshes for the 3D viewer: triangles carry six floats a vertex, spheres three.
+/// Meshes for the 3D viewer: every vertex is six floats, its position and then (1, 1, 1).
 /// </summary>
 public class MeshTests
 {
@@ -27,9 +27,11 @@ public class MeshTests
         Assert.Equal(Enumerable.Range(0, 36), extrusion.Indices);
 
         var sphere = MeshGenerator.GenerateSphere(2, 4, P(304.8, 609.6, 914.4));
-        Assert.Equal(5 * 5 * 3, sphere.Vertices.Length);
+        Assert.Equal(5 * 5 * 6, sphere.Vertices.Length);
         Assert.Equal(4 * 4 * 6, sphere.Indices.Length);
-        Assert.Equal(new[] { 1d, 5d, 2d }, sphere.Vertices.Take(3).Select(v => Math.Round(v, 4)));
+        Assert.Equal(new[] { 1d, 5d, 2d, 1d, 1d, 1d }, sphere.Vertices.Take(6).Select(v => Math.Round(v, 4)));
+        // Vertex 5 is the first of the second ring, a quarter turn down from the top.
+        Assert.Equal(new[] { 2.4142, 4.4142, 2d, 1d, 1d, 1d }, sphere.Vertices.Skip(5 * 6).Take(6).Select(v => Math.Round(v, 4)));
 
         // Millimetres become feet, with Y and Z swapped.
         var line = MeshGenerator.CreateLine(XYZ.Zero, P(304.8, 609.6, 914.4));

@@ -165,8 +165,9 @@ namespace NORDATIX.Program.View3D.Models
         public static MeshData GenerateSphere(float radius, int segments, XYZ center)
         {
             // (segments+1)² vertices, because the j = segments column repeats j = 0 to close the
-            // seam. For example, segments = 4 gives 25 vertices, 75 floats and 96 indices.
-            var vertices = new float[(segments + 1) * (segments + 1) * 3];
+            // seam. Each vertex has six floats, as CreateTriangle writes them. For example,
+            // segments = 4 gives 25 vertices, 150 floats and 96 indices.
+            var vertices = new float[(segments + 1) * (segments + 1) * 6];
             var indices = new int[segments * segments * 6];
 
             // The centre is converted from millimetres, but the radius is added as is, in OpenGL
@@ -180,7 +181,7 @@ namespace NORDATIX.Program.View3D.Models
                 for (int j = 0; j <= segments; j++)
                 {
                     float phi = j / (float)segments * MathHelper.Pi * 2;
-                    int index = (i * (segments + 1) + j) * 3;
+                    int index = (i * (segments + 1) + j) * 6;
                     float x = radius * (float)Math.Sin(theta) * (float)Math.Cos(phi) + centerVector.X;
                     float y = radius * (float)Math.Cos(theta) + centerVector.Y;
                     float z = radius * (float)Math.Sin(theta) * (float)Math.Sin(phi) + centerVector.Z;
@@ -188,6 +189,9 @@ namespace NORDATIX.Program.View3D.Models
                     vertices[index] = x;
                     vertices[index + 1] = y;
                     vertices[index + 2] = z;
+                    vertices[index + 3] = 1;
+                    vertices[index + 4] = 1;
+                    vertices[index + 5] = 1;
                 }
             }
 
