@@ -52,6 +52,13 @@ public class GeometryTests
 
         var circle = (Circle)Circle.Create(XYZ.Zero, 1).Offset(XYZ.BasicX, 2);
         Assert.Equal(P(2, 0), circle.Center);
+
+        // MoveToPoint carries the centre onto the point; onto the centre itself it gives an
+        // unmoved copy.
+        Assert.Equal(P(2, 3), square.MoveToPoint(P(2, 3)).GetCenter());
+        var unmoved = square.MoveToPoint(XYZ.Zero);
+        Assert.NotSame(square, unmoved);
+        Assert.Equal(square.GetPoints(), unmoved.GetPoints());
     }
 
     [Fact]

@@ -142,11 +142,15 @@ public abstract class Figure : IViewElement, IOffsetable, IRotatable, IScalable
 
     /// <summary>
     /// Moves by the full distance from the vertex centroid to newBasePoint along the unit
-    /// direction.
+    /// direction. A move onto the centroid itself has no direction and gives an unmoved copy.
     /// </summary>
     public Figure MoveToPoint(XYZ newBasePoint)
     {
         var vector = new Line(GetCenter(), newBasePoint);
+        if (vector.Length == 0)
+        {
+            return Offset(XYZ.Zero, 0);
+        }
 
         return Offset(vector.Vector, vector.Length);
     }
