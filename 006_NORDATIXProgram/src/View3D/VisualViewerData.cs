@@ -545,11 +545,11 @@ namespace NORDATIX.Program.View3D
 
             var rayNormalizedCoordinates = new OpenTK.Vector3(x, y, z);
             var rayClipCoords = new OpenTK.Vector4(rayNormalizedCoordinates.X, rayNormalizedCoordinates.Y, -1.0F, 1.0F);
-            var rayEyeCoords = _camera.GetProjectionMatrix() * rayClipCoords;
+            var rayEyeCoords = rayClipCoords * OpenTK.Matrix4.Invert(_camera.GetProjectionMatrix());
             // Setting w to 0 turns the eye-space result into a direction rather than a point, so
-            // the view matrix rotates it without translating it.
+            // the inverse view matrix rotates it without translating it.
             rayEyeCoords = new OpenTK.Vector4(rayEyeCoords.X, rayEyeCoords.Y, -1.0F, 0.0F);
-            var rayWorldCoordinates = (_camera.GetViewMatrix() * rayEyeCoords).Xyz;
+            var rayWorldCoordinates = (rayEyeCoords * OpenTK.Matrix4.Invert(_camera.GetViewMatrix())).Xyz;
             rayWorldCoordinates.Normalize();
 
             FindClosestAsteroidHitByRay(rayWorldCoordinates);

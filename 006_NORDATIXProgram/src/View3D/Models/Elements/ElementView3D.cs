@@ -130,10 +130,10 @@ namespace NORDATIX.Program.View3D.Models.Elements
         public double? IntersectsRay(Vector3 rayDirection, Vector3 rayOrigin)
         {
             // The hit test treats the element as a unit sphere around its view point moved into
-            // view space; rayOrigin is not used.
+            // view space, and the ray starts at rayOrigin.
             Vector3 position = _camera.UpdatePlacementToViewSystem(ViewPoint);
             // 1 Переместить луч в систему координат объекта
-            var deltaVector = position - rayDirection;
+            var deltaVector = position - rayOrigin;
 
             // 2 Получить квадрат расстояния
             var lengthInPow = deltaVector.LengthSquared;
