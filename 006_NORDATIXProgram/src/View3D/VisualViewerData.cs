@@ -587,6 +587,7 @@ namespace NORDATIX.Program.View3D
                 {
                     closestAsteroid.SetSelected(false);
                     _selectedElements.Remove(closestAsteroid);
+                    UpdateView = true;
                     RenderScene();
                 }
                 else
