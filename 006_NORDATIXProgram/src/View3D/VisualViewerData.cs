@@ -217,9 +217,9 @@ namespace NORDATIX.Program.View3D
         /// <returns>Sphere CAD object</returns>
         public Object3D CreateSphere(XYZ point, double radius)
         {
-            // The returned Object3D receives the sphere's surface area, 4·π·r², not its volume;
-            // with r = 2 that is about 50.27.
-            var sphere = new Object3D(4 * Math.PI * Math.Pow(radius, 2));
+            // The returned Object3D receives the sphere's volume, 4/3·π·r³; with r = 2 that is
+            // about 33.51.
+            var sphere = new Object3D(4d / 3 * Math.PI * Math.Pow(radius, 3));
             AddSphereTo3D(point, radius);
             return sphere;
         }
