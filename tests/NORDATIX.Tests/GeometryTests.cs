@@ -40,6 +40,19 @@ public class GeometryTests
         Assert.Equal(XYZ.Zero, square.Center);
         Assert.Equal(XYZ.Zero, square.GetCenter());
         Assert.Equal(P(0, 0, 1), square.GetNormal());
+
+        // Its area comes from its points, also once it is turned out of the XY plane.
+        Assert.Equal(4, square.GetArea(), 9);
+        Assert.Equal(4, square.RotateAroundPoint(XYZ.BasicX, XYZ.Zero, Math.PI / 2).GetArea(), 9);
+    }
+
+    [Fact]
+    public void PointEquality_ComparesCoordinatesAndTakesNull()
+    {
+        Assert.True(P(1, 2) == P(1, 2));
+        Assert.False(P(1, 2) == null);
+        Assert.True(P(1, 2) != null);
+        Assert.True((XYZ)null == null);
     }
 
     [Fact]
@@ -69,7 +82,11 @@ public class GeometryTests
         Near(P(1, 2), line.End);
 
         var unturned = new Line(P(2, 0), P(3, 0)).RotateAroundPoint(XYZ.BasicZ, P(1, 0), 0);
-        Near(P(2, 0), unturned.Start);
+        Assert.Equal(P(2, 0), unturned.Start);
+
+        var turned = XYZ.RotateAroundAxis(P(1, 0), XYZ.BasicZ, Math.PI / 6);
+        Assert.Equal(Math.Sqrt(3) / 2, turned.X, 9);
+        Assert.Equal(0.5, turned.Y, 9);
 
         var circle = (Circle)Circle.Create(P(2, 0), 1).RotateAroundPoint(XYZ.BasicZ, XYZ.Zero, Math.PI);
         Near(P(-2, 0), circle.Center);
@@ -96,11 +113,15 @@ public class GeometryTests
     }
 
     [Fact]
-    public void PlaneAngle_AveragesTheAnglesOfBothDirectionPairs()
+    public void PlaneAngle_IsTheAngleBetweenTheNormals()
     {
         Assert.Equal(0, Plane.GetXY().AngleTo(Plane.GetXY()), 9);
         Assert.Equal(90, Plane.GetXY().AngleTo(Plane.GetYZ()), 9);
-        Assert.Equal(45, Plane.GetXY().AngleTo(Plane.GetXZ()), 9);
+        Assert.Equal(90, Plane.GetXY().AngleTo(Plane.GetXZ()), 9);
+        Assert.Equal(0, Plane.GetXY().AngleTo(new Plane(XYZ.Zero, XYZ.BasicY, XYZ.BasicX)), 9);
+
+        var tilted = new Plane(XYZ.Zero, P(1, 1), P(0, 1, 1));
+        Assert.Equal(0, tilted.AngleTo(tilted), 9);
     }
 
     [Fact]

@@ -17,8 +17,7 @@ namespace NORDATIX.API.Geometry
         }
 
         /// <summary>
-        /// Returns degrees; for each plane, pairs its first direction with the other plane's first
-        /// direction and its second with the other's second.
+        /// Returns degrees: the angle between the two planes' normals.
         /// </summary>
         public double AngleTo(Plane otherPlane)
         {
@@ -36,32 +35,30 @@ namespace NORDATIX.API.Geometry
                 otherPlane.Point3.Z - otherPlane.Point1.Z
             };
 
-            var dotProduct1 = directionVector1[0] * otherDirectionVector1[0] +
-                              directionVector1[1] * otherDirectionVector1[1] +
-                              directionVector1[2] * otherDirectionVector1[2];
-            var dotProduct2 = directionVector2[0] * otherDirectionVector2[0] +
-                              directionVector2[1] * otherDirectionVector2[1] +
-                              directionVector2[2] * otherDirectionVector2[2];
+            // Each plane's normal is the cross product of its two direction vectors.
+            var normal = new[]
+            {
+                directionVector1[1] * directionVector2[2] - directionVector1[2] * directionVector2[1],
+                directionVector1[2] * directionVector2[0] - directionVector1[0] * directionVector2[2],
+                directionVector1[0] * directionVector2[1] - directionVector1[1] * directionVector2[0]
+            };
+            var otherNormal = new[]
+            {
+                otherDirectionVector1[1] * otherDirectionVector2[2] - otherDirectionVector1[2] * otherDirectionVector2[1],
+                otherDirectionVector1[2] * otherDirectionVector2[0] - otherDirectionVector1[0] * otherDirectionVector2[2],
+                otherDirectionVector1[0] * otherDirectionVector2[1] - otherDirectionVector1[1] * otherDirectionVector2[0]
+            };
 
-            var magnitude1 = Math.Sqrt(directionVector1[0] * directionVector1[0] +
-                                       directionVector1[1] * directionVector1[1] +
-                                       directionVector1[2] * directionVector1[2]);
-            var magnitude2 = Math.Sqrt(directionVector2[0] * directionVector2[0] +
-                                       directionVector2[1] * directionVector2[1] +
-                                       directionVector2[2] * directionVector2[2]);
-            var otherMagnitude1 = Math.Sqrt(otherDirectionVector1[0] * otherDirectionVector1[0] +
-                                            otherDirectionVector1[1] * otherDirectionVector1[1] +
-                                            otherDirectionVector1[2] * otherDirectionVector1[2]);
-            var otherMagnitude2 = Math.Sqrt(otherDirectionVector2[0] * otherDirectionVector2[0] +
-                                            otherDirectionVector2[1] * otherDirectionVector2[1] +
-                                            otherDirectionVector2[2] * otherDirectionVector2[2]);
+            var dotProduct = normal[0] * otherNormal[0] + normal[1] * otherNormal[1] + normal[2] * otherNormal[2];
+            var magnitude = Math.Sqrt(normal[0] * normal[0] + normal[1] * normal[1] + normal[2] * normal[2]);
+            var otherMagnitude = Math.Sqrt(otherNormal[0] * otherNormal[0] + otherNormal[1] * otherNormal[1] +
+                                           otherNormal[2] * otherNormal[2]);
 
-            // Degenerate points give a zero magnitude and a NaN result.
-            var angle1 = Math.Acos(dotProduct1 / (magnitude1 * otherMagnitude1));
-            var angle2 = Math.Acos(dotProduct2 / (magnitude2 * otherMagnitude2));
-
-            // Take the average angle between the two pairs of direction vectors
-            var angle = (angle1 + angle2) / 2 * (180.0 / Math.PI);
+            // Collinear points give a zero normal and a NaN result. The angle between the planes is
+            // the angle between their normals, from 0 to 90 degrees whichever way each normal points;
+            // the cosine is kept at most 1, as rounding can put parallel normals just above it.
+            var cosine = Math.Min(1, Math.Abs(dotProduct) / (magnitude * otherMagnitude));
+            var angle = Math.Acos(cosine) * (180.0 / Math.PI);
 
             return angle;
         }

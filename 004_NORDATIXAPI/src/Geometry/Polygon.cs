@@ -90,7 +90,22 @@ public class Polygon : Figure
     {
         var sides = Lines.Count;
 
-        // Regular polygon formula n·r²/2·sin(2π/n); for Radius 0 it returns 0.
+        if (Radius == 0)
+        {
+            // A point-based polygon, and every polygon after an offset or rotation: half the length
+            // of the sum of its edges' cross products, the area of a planar polygon in any plane.
+            double x = 0, y = 0, z = 0;
+            foreach (var line in Lines)
+            {
+                x += line.Start.Y * line.End.Z - line.Start.Z * line.End.Y;
+                y += line.Start.Z * line.End.X - line.Start.X * line.End.Z;
+                z += line.Start.X * line.End.Y - line.Start.Y * line.End.X;
+            }
+
+            return Math.Sqrt(x * x + y * y + z * z) / 2;
+        }
+
+        // Regular polygon formula n·r²/2·sin(2π/n).
         return sides * Math.Pow(Radius, 2) / 2 * Math.Sin(2 * Math.PI / sides);
     }
 

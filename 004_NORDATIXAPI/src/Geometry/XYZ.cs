@@ -72,6 +72,11 @@ public class XYZ : IViewElement, IOffsetable
 
     public static bool operator ==( XYZ left, XYZ right )
     {
+        if ( left is null || right is null )
+        {
+            return left is null && right is null;
+        }
+
         return left.X == right.X && left.Y == right.Y && left.Z == right.Z;
     }
 
@@ -83,28 +88,13 @@ public class XYZ : IViewElement, IOffsetable
     }
 
     /// <summary>
-    /// Replaces an exact zero with 0.00001; any other value passes through unchanged.
-    /// </summary>
-    private static double UpdateValue( double num )
-    {
-        if ( num == 0 )
-        {
-            num = 0.00001;
-        }
-
-        return num;
-    }
-
-    /// <summary>
     /// Angle is in radians, as Math.Cos and Math.Sin take it. The terms form the axis-angle
     /// rotation matrix, which holds for a unit-length axis.
     /// </summary>
     public static XYZ RotateAroundAxis( XYZ vector, XYZ axis, double angle )
     {
-        // Cos and sin are rounded to two decimals and an exact zero becomes 0.00001, so a quarter
-        // turn (angle π/2) uses u = 0.00001 and _u = 1.
-        var u = UpdateValue( Math.Round( Math.Cos( angle ), 2 ) );
-        var _u = UpdateValue( Math.Round( Math.Sin( angle ), 2 ) );
+        var u = Math.Cos( angle );
+        var _u = Math.Sin( angle );
         var (x, y, z) = (axis.X, axis.Y, axis.Z);
         var (vx, vy, vz) = (vector.X, vector.Y, vector.Z);
         var rx = (u + ( 1 - u ) * x * x) * vx
