@@ -259,6 +259,12 @@ namespace NORDATIX.Program.Services
 			foreach (var btn in gridUISet.Buttons)
 			{
 				btn.DataContext = allInputsNodes.FirstOrDefault(x => x.Id == btn.NodeId);
+				// A button whose node was deleted or is no longer a button node is skipped, as a
+				// slider input is.
+				if (!(btn.DataContext is NodeButtonViewModel buttonNode))
+				{
+					continue;
+				}
 				Button button = new Button();
 				button.Content = btn.Name;
 				button.FontSize = btn.FontSize;
@@ -267,14 +273,15 @@ namespace NORDATIX.Program.Services
 				button.Margin = GetThickness(btn.Margin);
 				TryGetColor(btn.BorderColor, out Brush borderColor);
 				button.BorderBrush = borderColor;
-				// A corner radius is added through a style setter only when BorderRadius is
-				// non-blank.
+				// A corner radius is added only when BorderRadius is non-blank, through a style for
+				// the Border of the button's template, filled before it is put in use.
 				if (!string.IsNullOrEmpty(btn.BorderRadius?.Trim()))
 				{
-					button.Style ??= new Style(typeof(Button));
-					button.Style.Setters.Add(new Setter(Border.CornerRadiusProperty, GetCornerRadius(btn.BorderRadius)));
+					Style style = new Style(typeof(Border));
+					style.Setters.Add(new Setter(Border.CornerRadiusProperty, GetCornerRadius(btn.BorderRadius)));
+					button.Resources.Add(typeof(Border), style);
 				}
-				button.Command = ((btn.DataContext as NodeButtonViewModel)!).ExecuteCommand;
+				button.Command = buttonNode.ExecuteCommand;
 				SetGridPosition(btn, button);
 				grid.Children.Add(button);
 			}
