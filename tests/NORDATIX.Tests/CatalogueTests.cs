@@ -31,7 +31,8 @@ public class CatalogueTests
             File.WriteAllText(userManifest, SettingService.Serialize(new[]
             {
                 Info("Pack.Sub", "UserNode", NodeType.Loaded),
-                Info("Pack", "UserTop", NodeType.Watch)
+                Info("Pack", "UserTop", NodeType.Watch),
+                Info("Pack.UserTop", "Zeta", NodeType.Loaded)
             }));
             File.WriteAllText(script, "");
 
@@ -42,12 +43,14 @@ public class CatalogueTests
             Assert.Contains(common, x => x.NodeName == "ConsoleLog" && x.NodeType == NodeType.ConsoleLog);
             Assert.Equal(NodeType.Button, common.Single(x => x.NodeName == "PackButton").NodeType);
 
-            // Sub-folders stay ahead of nodes; every manifest entry but a button becomes Loaded.
+            // Sub-folders stay ahead of nodes, also one named as a node; every manifest entry but a
+            // button becomes Loaded.
             var pack = Folder(folders, "Pack");
-            Assert.Equal(new[] { "Sub", "UserTop" }, pack.Items.Select(x => x.Name));
+            Assert.Equal(new[] { "Sub", "UserTop", "UserTop" }, pack.Items.Select(x => x.Name));
+            Assert.Equal("Zeta", ((NodeInfo)Folder(pack.Items, "UserTop").Items.Single()).NodeName);
             var sub = Folder(pack.Items, "Sub").Items.Cast<NodeInfo>().ToList();
             Assert.Equal(new[] { "PackNode", "UserNode" }, sub.Select(x => x.NodeName));
-            Assert.All(sub.Append((NodeInfo)pack.Items[1]), x => Assert.Equal(NodeType.Loaded, x.NodeType));
+            Assert.All(sub.Append((NodeInfo)pack.Items[2]), x => Assert.Equal(NodeType.Loaded, x.NodeType));
             Assert.Equal(Path.GetDirectoryName(packManifest), sub[0].ManifestFolder);
             Assert.Equal(Path.GetDirectoryName(userManifest), sub[1].ManifestFolder);
 

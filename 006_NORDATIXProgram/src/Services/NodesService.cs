@@ -470,11 +470,11 @@ namespace NORDATIX.Program.Services
             for (int i = 0; i < namesList.Length; i++)
             {
                 var folderLevelName = namesList[i];
-                var findedFolder = currentFolders.FirstOrDefault(x => x.Name == folderLevelName);
+                // Only folders are matched, so a node of the same name gets a folder beside it.
+                var findedFolder = currentFolders.OfType<NodeFolder>().FirstOrDefault(x => x.Name == folderLevelName);
                 if (findedFolder is not null)
                 {
-                    // If the name matches a node rather than a folder, the as-cast yields null.
-                    result = findedFolder as NodeFolder;
+                    result = findedFolder;
                     currentFolders = result.Items;
                     continue;
                 }
