@@ -37,5 +37,16 @@ public class MeshTests
         var line = MeshGenerator.CreateLine(XYZ.Zero, P(304.8, 609.6, 914.4));
         Assert.Equal(new[] { 1d, 3d, 2d }, line.Vertices.Skip(6).Take(3).Select(v => Math.Round(v, 4)));
         Assert.Equal(new[] { 0, 1 }, line.Indices);
+
+        var polyline = MeshGenerator.CreatePolyline(new[] { XYZ.Zero, P(304.8, 609.6, 914.4), P(0, 304.8) });
+        Assert.Equal(3 * 6, polyline.Vertices.Length);
+        Assert.Equal(new[] { 1d, 3d, 2d, 1d, 1d, 1d }, polyline.Vertices.Skip(6).Take(6).Select(v => Math.Round(v, 4)));
+
+        // A 3 x 3 grid has four cells, each with its own four vertices and two triangles on them.
+        var grid = Enumerable.Range(0, 9).Select(i => P(i % 3, i / 3)).ToArray();
+        var surface = MeshGenerator.CreateSurface(grid, 3);
+        Assert.Equal(4 * 4 * 6, surface.Vertices.Length);
+        Assert.Equal(new[] { 4, 5, 6, 4, 6, 7 }, surface.Indices.Skip(6).Take(6));
+        Assert.Equal(15, surface.Indices.Max());
     }
 }

@@ -13,8 +13,7 @@ namespace NORDATIX.Program.View3D.Models
     internal static class MeshGenerator
     {
         /// <summary>
-        /// Floats per vertex in polygon, line and cube data: position x, y, z, then colour r, g, b.
-        /// Sphere and polyline data use 3 floats per vertex, with no colour.
+        /// Floats per vertex in every mesh: position x, y, z, then colour r, g, b.
         /// </summary>
         public const int MESH_DATA_LINE_LENGTH = 6;
 
@@ -249,6 +248,9 @@ namespace NORDATIX.Program.View3D.Models
                 vertices.Add(point.X);
                 vertices.Add(point.Y);
                 vertices.Add(point.Z);
+                vertices.Add(1);
+                vertices.Add(1);
+                vertices.Add(1);
 
                 // Indices follow point order. An empty sequence gives empty arrays.
                 indices.Add(i);
@@ -275,15 +277,15 @@ namespace NORDATIX.Program.View3D.Models
                     AddVertex(vertices, points, y + 1, x + 1);
                     AddVertex(vertices, points, y, x + 1);
 
-                    // Generate indices
-                    int index = x * width + y;
+                    // Each cell's two triangles use its own four vertices, added just above.
+                    int index = (x * (width - 1) + y) * 4;
                     indices.Add(index);
                     indices.Add(index + 1);
-                    indices.Add(index + width + 1);
+                    indices.Add(index + 2);
 
                     indices.Add(index);
-                    indices.Add(index + width + 1);
-                    indices.Add(index + width);
+                    indices.Add(index + 2);
+                    indices.Add(index + 3);
                 }
             }
             var verticesArray = vertices.ToArray();
@@ -354,6 +356,9 @@ namespace NORDATIX.Program.View3D.Models
             verticesList.Add(point.X);
             verticesList.Add(point.Y);
             verticesList.Add(point.Z);
+            verticesList.Add(1);
+            verticesList.Add(1);
+            verticesList.Add(1);
         }
 
         #endregion
