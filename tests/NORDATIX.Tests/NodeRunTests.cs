@@ -23,16 +23,24 @@ public class NodeRunTests
     private static void SetField<T>(object target, string field, object value) =>
         typeof(T).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(target, value);
 
+    /// <summary>
+    /// A port wired to a node that has already run and gives the value.
+    /// </summary>
+    private static NodeInputViewModel Source(object value)
+    {
+        var node = Make<NodeSimpleInputViewModel<double>>();
+        Set<NodeItemViewModelBase>(node, nameof(NodeItemViewModelBase.Result), new NodeResult(value));
+        Set<NodeItemViewModelBase>(node, nameof(NodeItemViewModelBase.IsExecuted), true);
+        var port = Make<NodeInputViewModel>();
+        Set<NodeInputViewModel>(port, nameof(NodeInputViewModel.InputNode), node);
+        return port;
+    }
+
     [Fact]
     public void Watch_DropsTheOldListTreeWhenTheValueIsNotAList()
     {
-        var number = Make<NodeSimpleInputViewModel<double>>();
-        Set<NodeItemViewModelBase>(number, nameof(NodeItemViewModelBase.Result), new NodeResult(5.0));
-        Set<NodeItemViewModelBase>(number, nameof(NodeItemViewModelBase.IsExecuted), true);
-        var port = Make<NodeInputViewModel>();
-        Set<NodeInputViewModel>(port, nameof(NodeInputViewModel.InputNode), number);
         var watch = Make<NodeWatchViewModel>();
-        Set<NodeItemViewModelBase>(watch, nameof(NodeItemViewModelBase.ViewInputs), new ObservableCollection<NodeInputViewModel> { port });
+        Set<NodeItemViewModelBase>(watch, nameof(NodeItemViewModelBase.ViewInputs), new ObservableCollection<NodeInputViewModel> { Source(5.0) });
         // The tree a list shown earlier left behind.
         Set<NodeWatchViewModel>(watch, nameof(NodeWatchViewModel.WatchList), new List<TreeFolder> { new TreeFolder("1") });
 
@@ -40,6 +48,39 @@ public class NodeRunTests
 
         Assert.Equal("5", watch.WatchValue);
         Assert.Null(watch.WatchList);
+    }
+
+    [Fact]
+    public void RunSelectedBranches_TakesAnIntegerListOfIndexes()
+    {
+        var branches = Make<NodeRunSelectedBranchesViewModel>();
+        SetField<NodeRunSelectedBranchesViewModel>(branches, "_startCountInputs", 1);
+        Set<NodeItemViewModelBase>(branches, nameof(NodeItemViewModelBase.ViewInputs),
+            new ObservableCollection<NodeInputViewModel> { Source(new List<int> { 1, 0 }), Source("a"), Source("b") });
+
+        branches.ExecuteNode();
+
+        Assert.False(branches.IsFailed);
+        Assert.Equal(new object[] { "b", "a" }, (List<object>)branches.Result.Value);
+    }
+
+    [Fact]
+    public void Python_GivesNoValueWhenTheScriptSetsNone()
+    {
+        var python = Make<NodePythonCodeViewModel>();
+        Set<NodeItemViewModelBase>(python, nameof(NodeItemViewModelBase.ViewInputs), new ObservableCollection<NodeInputViewModel> { Source(2) });
+        SetField<NodePythonCodeViewModel>(python, "_resultView",
+            new ResultView(value => Set<NodePythonCodeViewModel>(python, nameof(NodePythonCodeViewModel.OutValue), value)));
+
+        python.InputValue = "Result.Set(Inputs[0] * 3)";
+        python.ExecuteNode();
+        Assert.Equal(6, python.Result.Value);
+
+        python.ResetExecuted();
+        python.InputValue = "x = Inputs[0]";
+        python.ExecuteNode();
+        Assert.False(python.IsFailed);
+        Assert.Null(python.Result.Value);
     }
 
     [Fact]

@@ -238,9 +238,9 @@ namespace NORDATIX.Program.ViewModels.Nodes
             variables.Add("Console", ConsoleView);
             variables.Add("CAD", _cadContext);
             ScriptScope scope = engine.CreateScope(variables);
+            // Cleared before the run, so a script that never calls Result.Set outputs no value.
+            OutValue = null;
             engine.Execute(InputValue, scope);
-            // OutValue is not cleared before the run, so a script that never calls Result.Set
-            // outputs the value from the previous run.
             Result = new NodeResult(OutValue);
         }
 

@@ -87,9 +87,8 @@ namespace NORDATIX.Program.ViewModels.Nodes
         protected override void Execute()
         {
             ViewInputs[0].InputNode.ExecuteNode();
-            // The value must be castable to IEnumerable<object>. Sequences of value types such as
-            // List<int> are not, so the cast gives null and the loop throws.
-            var indexes = ((NodeControl)ViewInputs[0].InputNode.Result).Value as IEnumerable<object>;
+            // Any sequence is taken, also one of value types such as the declared IEnumerable<int>.
+            var indexes = ((NodeControl)ViewInputs[0].InputNode.Result).Value as System.Collections.IEnumerable;
             var results = new List<object>();
             // A repeated index runs its branch again and adds its value again. [2, 0] gives [value
             // of branch 2, value of branch 0]. An index out of range throws

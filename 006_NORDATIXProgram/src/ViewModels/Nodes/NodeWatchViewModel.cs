@@ -92,8 +92,8 @@ namespace NORDATIX.Program.ViewModels.Nodes
 
         /// <summary>
         /// Builds one tree level per collection: nested lists become "List" folders, key/value
-        /// pairs become folders named by key, and plain items become leaves. Null items become a
-        /// "null" leaf.
+        /// pairs become folders named by key, and plain items and strings become leaves. Null items
+        /// and values become a "null" leaf.
         /// </summary>
         private List<TreeFolder> CreateViewForLists(IEnumerable value)
         {
@@ -112,7 +112,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
                     if (TryGetKeyValue(item, out var key, out var v))
                     {
                         var k = key.ToString();
-                        if (v is IEnumerable e)
+                        if (v is IEnumerable e && !(v is string))
                         {
                             var inList = CreateViewForLists(e);
                             TreeFolder fold = new TreeFolder(k, inList);
@@ -120,13 +120,13 @@ namespace NORDATIX.Program.ViewModels.Nodes
                         }
                         else
                         {
-                            TreeFolder fold = new TreeFolder(k, new List<TreeFolder>() { new TreeFolder(v.ToString()) });
+                            TreeFolder fold = new TreeFolder(k, new List<TreeFolder>() { new TreeFolder(v?.ToString() ?? "null") });
                             listResult.Add(fold);
                         }
                     }
                     else if (item != null && TryGetValue(value, item.ToString(), out var o))
                     {
-                        if (o is IEnumerable e)
+                        if (o is IEnumerable e && !(o is string))
                         {
                             var inList = CreateViewForLists(e);
                             TreeFolder fold = new TreeFolder(item.ToString(), inList);
@@ -134,7 +134,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
                         }
                         else
                         {
-                            TreeFolder fold = new TreeFolder(item.ToString(), new List<TreeFolder>() { new TreeFolder(o.ToString()) });
+                            TreeFolder fold = new TreeFolder(item.ToString(), new List<TreeFolder>() { new TreeFolder(o?.ToString() ?? "null") });
                             listResult.Add(fold);
                         }
                     }
