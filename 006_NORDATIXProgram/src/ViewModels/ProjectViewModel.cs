@@ -942,7 +942,7 @@ namespace NORDATIX.Program.ViewModels
                 SelectedNodeSpaceMode = _inputsUISpaceMode;
             }
 
-            HideCodeButton.IsEnabled = currentUser?.User?.Id == AuthorId && !IsCodeHide;
+            HideCodeButton.IsEnabled = currentUser?.User != null && currentUser.User.Id == AuthorId && !IsCodeHide;
         }
 
         /// <summary>
@@ -1082,6 +1082,10 @@ namespace NORDATIX.Program.ViewModels
                 _changesForward.Clear();
                 CanGoBack = false;
                 CanGoForward = false;
+                // The previous project's user form goes; the mode list is left on its first mode.
+                SelectedNodeSpaceMode = NodeSpaceModeSource.FirstOrDefault();
+                NodeSpaceModeSource.Remove(_userUISpaceMode);
+                _userUIplace.Children.Clear();
             }
 
             var project = _projectService.LoadProject(Path);
@@ -1102,7 +1106,17 @@ namespace NORDATIX.Program.ViewModels
             var workViewSet = project.WorkPlaceSetting;
 
             _nodePlacement.Visibility = Visibility.Hidden;
-            _projectService.UpdateViewFromLoadedFile(project, _searchNodeEngine, CreateNodeViewElement, SelectOutput, SelectInputWithLine, _nodePlacement);
+            try
+            {
+                _projectService.UpdateViewFromLoadedFile(project, _searchNodeEngine, CreateNodeViewElement, SelectOutput, SelectInputWithLine, _nodePlacement);
+            }
+            catch (Exception ex)
+            {
+                // The project is shown as far as it loaded, under no path, so a save does not
+                // overwrite its file.
+                CommonViewService.ShowMessage(ex.Message);
+                Path = string.Empty;
+            }
 
             if (IsCodeHide)
             {
@@ -1255,7 +1269,15 @@ namespace NORDATIX.Program.ViewModels
             ConsoleView.Clear();
             Path = string.Empty;
             Id = Guid.NewGuid();
+            // The new project is the current user's, with its code shown and no user form.
+            AuthorId = null;
+            IsCodeHide = false;
+            UISetting = null;
+            NeedToSave = false;
             _nodePlacement.Visibility = Visibility.Visible;
+            UpdateViewSettings(_currentUser);
+            NodeSpaceModeSource.Remove(_userUISpaceMode);
+            _userUIplace.Children.Clear();
         }
 
         #endregion // Project
