@@ -564,7 +564,7 @@ namespace NORDATIX.Program.View3D
                 var result = element.IntersectsRay(rayWorldCoordinates, _camera.Position);
                 // Only hits that return a value take part; the nearest one, with the smallest
                 // result, wins.
-                if (result.HasValue && result != double.NaN)
+                if (result.HasValue && !double.IsNaN(result.Value))
                 {
                     if (!closestResult.HasValue)
                     {
@@ -607,6 +607,8 @@ namespace NORDATIX.Program.View3D
             {
                 _control.MouseMove -= RotateViewAroundCenter;
                 _mainWnd.Cursor = Cursors.Arrow;
+                // The next drag starts from where it is pressed, not from where this one ended.
+                _firstMove = true;
             }
         }
 

@@ -210,7 +210,7 @@ namespace NORDATIX.Program.View3D.Models
             var profile2 = profile1.MoveToPoint(path.End);
             List<Figure> profiles = new List<Figure>() { profile1, profile2 };
             var transition = new ExtrusionWithEdges3D(
-                parentId, profiles, profile.GetCenter(), camera, shaderFactory);
+                parentId, profiles, profile1.GetCenter(), camera, shaderFactory);
             return transition;
         }
     }

@@ -192,6 +192,15 @@ namespace NORDATIX.Program.View3D.Models.Elements
 
             GL.BindVertexArray(VertexArrayObject);
 
+            if (_primitiveType == PrimitiveType.LineStrip || _primitiveType == PrimitiveType.Lines)
+            {
+                if (_lineThickness.HasValue)
+                {
+                    // The line width is set before the draw call, so it applies to this line.
+                    GL.LineWidth(_lineThickness.Value);
+                }
+            }
+
             if (_primitiveType == PrimitiveType.Points)
             {
                 // The Points branch draws only the first vertex.
@@ -201,16 +210,6 @@ namespace NORDATIX.Program.View3D.Models.Elements
             else
             {
                 GL.DrawElements(_primitiveType, MeshData.Indices.Length, DrawElementsType.UnsignedInt, 0);
-            }
-
-            if (_primitiveType == PrimitiveType.LineStrip || _primitiveType == PrimitiveType.Lines)
-            {
-                if (_lineThickness.HasValue)
-                {
-                    // The line width is set after the draw call, so it takes effect for the next
-                    // line drawn.
-                    GL.LineWidth(_lineThickness.Value);
-                }
             }
 
             // Отвязываем VAO, если требуется

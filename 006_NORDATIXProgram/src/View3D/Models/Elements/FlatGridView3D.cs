@@ -22,8 +22,8 @@ namespace NORDATIX.Program.View3D.Models.Elements
             // lines, but float addition can drop the last one.
             for (var c = -halfWidth; c <= halfWidth; c += step)
             {
-                var end = new XYZ(-c, -halfWidth, 0);
-                var start = new XYZ(-c, halfWidth, 0);
+                var end = new XYZ(-c, -height / 2, 0);
+                var start = new XYZ(-c, height / 2, 0);
 
                 var vectorLine = ViewElementFactory.Create3DViewLine(new Line(end, start), LineViewType.Help, _camera, shaderFactory);
                 Elements.Add(vectorLine);
@@ -34,10 +34,9 @@ namespace NORDATIX.Program.View3D.Models.Elements
 
             for (var h = -halfHeight; h <= halfHeight; h += heightStep)
             {
-                // These lines span ±height/2 along X, not ±width/2, so the grid is square only
-                // when width equals height.
-                var end = new XYZ(-halfHeight, -h, 0);
-                var start = new XYZ(halfHeight, -h, 0);
+                // These lines span ±width/2 along X, as the lines above span ±height/2 along Y.
+                var end = new XYZ(-halfWidth, -h, 0);
+                var start = new XYZ(halfWidth, -h, 0);
                 var vectorLine = ViewElementFactory.Create3DViewLine(new Line(end, start), LineViewType.Help, _camera, shaderFactory);
                 Elements.Add(vectorLine);
             }
