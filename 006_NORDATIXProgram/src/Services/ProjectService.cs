@@ -106,7 +106,7 @@ namespace NORDATIX.Program.Services
             var currentNode = nodes
                 .FirstOrDefault(x => x.NodeType == savedNode.NodeInfo.NodeType
                 && (x.NodeName == savedNode.NodeInfo.NodeName
-                || (x.PathAssembly.EndsWith(assemblyPath) && x.PathExecuteClass == savedNode.NodeInfo.PathExecuteClass)));
+                || (assemblyPath != null && x.PathAssembly?.EndsWith(assemblyPath) == true && x.PathExecuteClass == savedNode.NodeInfo.PathExecuteClass)));
 
             if (currentNode == null)
             {
@@ -130,7 +130,7 @@ namespace NORDATIX.Program.Services
 
             return info.NodeType == saved.NodeInfo.NodeType
                 && (info.NodeName == saved.NodeInfo.NodeName
-                || (info.PathAssembly.EndsWith(assemblyPath) && info.PathExecuteClass == saved.NodeInfo.PathExecuteClass));
+                || (assemblyPath != null && info.PathAssembly?.EndsWith(assemblyPath) == true && info.PathExecuteClass == saved.NodeInfo.PathExecuteClass));
         }
 
         public void UpdateViewFromLoadedFile(ProjectNodes projectNodes, SearchNodeEngine searchNodeEngine,

@@ -103,7 +103,11 @@ namespace NORDATIX.Program.Services
                 return;
             }
 
-            _resultRef.Clear();
+            // Each search fills a collection of its own, so a search still running adds nothing to
+            // the results of a newer one.
+            _resultRef = new ObservableCollection<INodeItemFolder>();
+            _setNewResult.Invoke(_resultRef);
+            var result = _resultRef;
             // The cache entry is created before the search starts, so the same query repeated at
             // once reads the partial list.
             _cach.Add(nodeName, new List<INodeItemFolder>());
@@ -113,7 +117,7 @@ namespace NORDATIX.Program.Services
                 // The search runs in the background but every result is added through the
                 // dispatcher, because an ObservableCollection bound to WPF must be changed on the
                 // UI thread.
-                SearchNodes(_allNodeInfos, nodeName, _resultRef);
+                SearchNodes(_allNodeInfos, nodeName, result);
             });
         }
 

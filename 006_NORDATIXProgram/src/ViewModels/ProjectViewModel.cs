@@ -990,6 +990,7 @@ namespace NORDATIX.Program.ViewModels
             if (!AllInputsNodes.Any())
             {
                 CommonViewService.ShowMessage("Нет подходящих нодов для отображения.");
+                return;
             }
 
             var currentSetting = UISetting ?? UISettingService.CreateDefault(AllInputsNodes, Path);

@@ -124,15 +124,15 @@ namespace NORDATIX.Program.ViewModels
 
         private void OpenProject(string projectPath)
         {
-            // A stored path that no longer exists is reported and removed from the store, and the
-            // user picks a file in a dialog instead.
+            // A stored path that no longer exists is reported and removed from the store and the
+            // lists, and the user picks a file in a dialog instead.
             if (!string.IsNullOrEmpty(projectPath) && !Exists(projectPath))
             {
                 CommonViewService.ShowMessage($"Не найден проект: {projectPath}");
-                _projectService.RemovePath(projectPath);
+                RemoveProject(projectPath);
                 projectPath = _projectService.OpenFile();
             }
-            if (string.IsNullOrEmpty(projectPath))
+            else if (string.IsNullOrEmpty(projectPath))
                 projectPath = _projectService.OpenFile();
             // With no path, for example a cancelled dialog, nothing opens and the start window
             // stays.
