@@ -13,9 +13,9 @@ public partial class App : Application
   /// <summary>
   /// Hooked to Startup in App.xaml.
   /// </summary>
-  private void Application_Startup(object sender, StartupEventArgs e)
+  private async void Application_Startup(object sender, StartupEventArgs e)
   {
-          Task.Delay(1500);
+          await Task.Delay(1500);
           var workspaceView = new StartViewWindow(CADType.None);
           // ShowDialog blocks here until the start window closes.
           workspaceView.ShowDialog();
