@@ -28,7 +28,7 @@ namespace NORDATIX.Program.Services
         public const string Code_Console = "Console";
         public const string Code_CAD = "CAD";
         public const string Code_Console_StartStr = "...консоль...";
-        public const string Code_Succeded = "Все ок";
+        public const string Code_Succeeded = "Все ок";
         public const string CodeView_Open = "Открыть";
         public const double NODE_START_POSITION_TOP = 20d;
         public const double NODE_START_POSITION_LEFT = 20d;

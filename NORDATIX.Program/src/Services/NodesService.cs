@@ -471,10 +471,10 @@ namespace NORDATIX.Program.Services
             {
                 var folderLevelName = namesList[i];
                 // Only folders are matched, so a node of the same name gets a folder beside it.
-                var findedFolder = currentFolders.OfType<NodeFolder>().FirstOrDefault(x => x.Name == folderLevelName);
-                if (findedFolder is not null)
+                var foundFolder = currentFolders.OfType<NodeFolder>().FirstOrDefault(x => x.Name == folderLevelName);
+                if (foundFolder is not null)
                 {
-                    result = findedFolder;
+                    result = foundFolder;
                     currentFolders = result.Items;
                     continue;
                 }
@@ -558,7 +558,7 @@ namespace NORDATIX.Program.Services
                     catch (Exception)
                     {
                         input = new NodeInputViewModel("object", typeof(object), nodePlacement);
-                        input.SetOnwer(nodeVM, selectInput);
+                        input.SetOwner(nodeVM, selectInput);
                         nodeVM.ViewInputs.Add(input);
                     }
                     if (selectInput is not null)
@@ -662,17 +662,17 @@ namespace NORDATIX.Program.Services
         /// </summary>
         private static void SetSavedValueFromSlider(NodeNumberSliderViewModel sliderVM, string prop, IEnumerable<NodeValue> values)
         {
-            var savedSliderMax = values.FirstOrDefault(x => x.PropName == prop);
-            if (savedSliderMax is not null)
+            var savedValue = values.FirstOrDefault(x => x.PropName == prop);
+            if (savedValue is not null)
             {
                 if (prop == "InputValue")
-                    sliderVM.InputValue = (double)savedSliderMax.Value;
+                    sliderVM.InputValue = (double)savedValue.Value;
                 if (prop == "Max")
-                    sliderVM.Max = (double)savedSliderMax.Value;
+                    sliderVM.Max = (double)savedValue.Value;
                 if (prop == "Min")
-                    sliderVM.Min = (double)savedSliderMax.Value;
+                    sliderVM.Min = (double)savedValue.Value;
                 if (prop == "Step")
-                    sliderVM.Step = (double)savedSliderMax.Value;
+                    sliderVM.Step = (double)savedValue.Value;
             }
         }
     }

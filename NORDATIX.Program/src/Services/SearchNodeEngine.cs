@@ -14,7 +14,7 @@ namespace NORDATIX.Program.Services
     /// </summary>
     internal class SearchNodeEngine : IDisposable
     {
-        private Dictionary<string, List<INodeItemFolder>> _cach = 
+        private Dictionary<string, List<INodeItemFolder>> _cache = 
             new Dictionary<string, List<INodeItemFolder>>();
 
         private ObservableCollection<INodeItemFolder> _resultRef;
@@ -69,7 +69,7 @@ namespace NORDATIX.Program.Services
 
         public void Dispose()
         {
-            _cach.Clear();
+            _cache.Clear();
         }
 
         public List<NodeFolder> GetAllFolders()
@@ -95,9 +95,9 @@ namespace NORDATIX.Program.Services
 
             // A cached query is served from a copy of its stored list, which may still be filling
             // if its search has not finished.
-            if (_cach.ContainsKey(nodeName))
+            if (_cache.ContainsKey(nodeName))
             {
-                var tree = new ObservableCollection<INodeItemFolder>(_cach[nodeName]);
+                var tree = new ObservableCollection<INodeItemFolder>(_cache[nodeName]);
                 _resultRef = tree;
                 _setNewResult.Invoke(_resultRef);
                 return;
@@ -110,7 +110,7 @@ namespace NORDATIX.Program.Services
             var result = _resultRef;
             // The cache entry is created before the search starts, so the same query repeated at
             // once reads the partial list.
-            _cach.Add(nodeName, new List<INodeItemFolder>());
+            _cache.Add(nodeName, new List<INodeItemFolder>());
 
             Task.Run(() =>
             {
@@ -150,11 +150,11 @@ namespace NORDATIX.Program.Services
             if (nodeItemFolder is NodeFolder nodeFolder)
             {
                 CollectionUtils.AddRange(result, nodeFolder.Items);
-                _cach[name].AddRange(nodeFolder.Items);
+                _cache[name].AddRange(nodeFolder.Items);
                 return;
             }
             result.Add(nodeItemFolder);
-            _cach[name].Add(nodeItemFolder);
+            _cache[name].Add(nodeItemFolder);
         }
     }
 }

@@ -552,12 +552,12 @@ namespace NORDATIX.Program.View3D
             var rayWorldCoordinates = (rayEyeCoords * OpenTK.Matrix4.Invert(_camera.GetViewMatrix())).Xyz;
             rayWorldCoordinates.Normalize();
 
-            FindClosestAsteroidHitByRay(rayWorldCoordinates);
+            FindClosestElementHitByRay(rayWorldCoordinates);
         }
 
-        private void FindClosestAsteroidHitByRay(OpenTK.Vector3 rayWorldCoordinates)
+        private void FindClosestElementHitByRay(OpenTK.Vector3 rayWorldCoordinates)
         {
-            IViewRender closestAsteroid = null;
+            IViewRender closestElement = null;
             double? closestResult = null;
             foreach (var element in _allElements)
             {
@@ -569,34 +569,34 @@ namespace NORDATIX.Program.View3D
                     if (!closestResult.HasValue)
                     {
                         closestResult = result;
-                        closestAsteroid = element;
+                        closestElement = element;
                     }
                     else if (result < closestResult)
                     {
                         closestResult = result;
-                        closestAsteroid = element;
+                        closestElement = element;
                     }
                 }
             }
 
-            if (closestAsteroid != null)
+            if (closestElement != null)
             {
                 // Clicking an element that is already selected deselects it, so a left click
                 // toggles selection.
-                if (_selectedElements.Contains(closestAsteroid))
+                if (_selectedElements.Contains(closestElement))
                 {
-                    closestAsteroid.SetSelected(false);
-                    _selectedElements.Remove(closestAsteroid);
+                    closestElement.SetSelected(false);
+                    _selectedElements.Remove(closestElement);
                     UpdateView = true;
                     RenderScene();
                 }
                 else
                 {
-                    closestAsteroid.SetSelected(true);
-                    _selectedElements.Add(closestAsteroid);
+                    closestElement.SetSelected(true);
+                    _selectedElements.Add(closestElement);
                     // The camera records the newly selected element's ViewPoint, so later camera
                     // operations can work relative to the last selection.
-                    _camera.LastSelectedPosition = closestAsteroid.ViewPoint;
+                    _camera.LastSelectedPosition = closestElement.ViewPoint;
                 }
             }
         }

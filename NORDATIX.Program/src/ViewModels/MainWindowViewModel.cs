@@ -148,7 +148,7 @@ namespace NORDATIX.Program.ViewModels
             AllNodes = new ObservableCollection<INodeItemFolder>(_nodesService.GetNodeFolders());
             // The engine replaces AllNodes through this callback, which raises the change
             // notification.
-            _searchNodeEngine = new SearchNodeEngine(AllNodes, newSouce => { AllNodes = newSouce; });
+            _searchNodeEngine = new SearchNodeEngine(AllNodes, newSource => { AllNodes = newSource; });
             
             _mainWindow.AllowDrop = true;
             _mainWindow.Drop += DropNodeOrProject;

@@ -279,7 +279,7 @@ namespace NORDATIX.Program.ViewModels
         /// <summary>
         /// Все открытые окна кода
         /// </summary>
-        List<CodeView> _allOpendCodeViewWnd = new List<CodeView>();
+        List<CodeView> _allOpenedCodeViews = new List<CodeView>();
 
         /// <summary>
         /// Последний созданный нод
@@ -708,13 +708,13 @@ namespace NORDATIX.Program.ViewModels
             {
                 if (_selectedNodeOutput != null)
                 {
-                    if (_selectedNodeOutput.NextNodes.Contains(nodeInput.Onwer))
+                    if (_selectedNodeOutput.NextNodes.Contains(nodeInput.Owner))
                     {
                         return;
                     }
 
                     nodeInput.SetInput(_selectedNodeOutput, withLine);
-                    _selectedNodeOutput.NextNodes.Add(nodeInput.Onwer);
+                    _selectedNodeOutput.NextNodes.Add(nodeInput.Owner);
                     _selectedNodeOutput.LinesFromOutput.Add(nodeInput.Line);
                 }
             }
@@ -722,7 +722,7 @@ namespace NORDATIX.Program.ViewModels
             {
                 _selectedNodeOutput = nodeInput.InputNode;
                 nodeInput.RemoveInput();
-                _selectedNodeOutput.NextNodes.Remove(nodeInput.Onwer);
+                _selectedNodeOutput.NextNodes.Remove(nodeInput.Owner);
                 _selectedNodeOutput.LinesFromOutput.Remove(nodeInput.Line);
             }
 
@@ -795,7 +795,7 @@ namespace NORDATIX.Program.ViewModels
 
         private void RegisterCodeView(CodeView codeView)
         {
-            _allOpendCodeViewWnd.Add(codeView);
+            _allOpenedCodeViews.Add(codeView);
         }
 
         /// <summary>
@@ -803,7 +803,7 @@ namespace NORDATIX.Program.ViewModels
         /// </summary>
         public void CloseAllCodeViews()
         {
-            _allOpendCodeViewWnd.ForEach(x =>
+            _allOpenedCodeViews.ForEach(x =>
             {
                 x.CloseTotal = true;
                 x.Close();
@@ -876,7 +876,7 @@ namespace NORDATIX.Program.ViewModels
         public ObservableCollection<ModelView<NodeSpaceMode>> NodeSpaceModeSource => _nodeSpaceModeSource;
 
         public List<NodeItemViewModelBase> AllInputsNodes => _allPlacedViewNodes
-            .Where(x => !x.IsRemoved && x.CanBeShowedInInputs && x.ShowInInputs)
+            .Where(x => !x.IsRemoved && x.CanBeShownInInputs && x.ShowInInputs)
             .OrderBy(x => x.Name)
             .ToList();
 

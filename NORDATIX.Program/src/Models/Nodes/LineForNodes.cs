@@ -33,11 +33,11 @@ namespace NORDATIX.Program.Models.Nodes
             Point startingPoint = new Point(Output.NodeItemView.ActualWidth, Output.NodeItemView.ActualHeight / 2);
             // When the input has no view of its own, the line ends at the middle of the owning
             // node's left edge.
-            Point endingPoint = new Point(0, (Input.InputView ?? Input.Onwer.NodeItemView).ActualHeight / 2);
+            Point endingPoint = new Point(0, (Input.InputView ?? Input.Owner.NodeItemView).ActualHeight / 2);
             try
             {
                 startingPoint = Output.NodeItemView.TransformToAncestor(_placement).Transform(startingPoint);
-                endingPoint = (Input.InputView ?? Input.Onwer.NodeItemView).TransformToAncestor(_placement).Transform(endingPoint);
+                endingPoint = (Input.InputView ?? Input.Owner.NodeItemView).TransformToAncestor(_placement).Transform(endingPoint);
             }
             catch
             {
@@ -63,17 +63,17 @@ namespace NORDATIX.Program.Models.Nodes
             PathFigure pathFigure = new PathFigure();
             pathFigure.StartPoint = startPoint;
 
-            Point scndPoint = new Point(startPoint.X + 5, startPoint.Y);
+            Point secondPoint = new Point(startPoint.X + 5, startPoint.Y);
             Point beforeEndingPoint = new Point(endPoint.X - 20, endPoint.Y);
 
             PolyLineSegment pl1 = new PolyLineSegment();
             pl1.Points.Add(startPoint);
-            pl1.Points.Add(scndPoint);
+            pl1.Points.Add(secondPoint);
             pathFigure.Segments.Add(pl1);
 
             BezierSegment bezierSegment = new BezierSegment();
             double xDiff = endPoint.X - startPoint.X;
-            bezierSegment.Point1 = new Point(scndPoint.X + xDiff * 1 / 2, scndPoint.Y);
+            bezierSegment.Point1 = new Point(secondPoint.X + xDiff * 1 / 2, secondPoint.Y);
             bezierSegment.Point2 = new Point(beforeEndingPoint.X - xDiff * 1 / 2, beforeEndingPoint.Y);
             bezierSegment.Point3 = beforeEndingPoint;
             pathFigure.Segments.Add(bezierSegment);

@@ -48,7 +48,7 @@ namespace NORDATIX.Program.View3D.Models
         private Action _renderScene;
 
         public float AspectRatio { get; set; }
-        #region OpenGL4.Program.Css
+        #region View
 
         #region Camera vectors
         /// <summary>
@@ -175,7 +175,7 @@ namespace NORDATIX.Program.View3D.Models
         }
         #endregion
 
-        #region IsOpenGL4.Program.Always static
+        #region Lighting and navigation
         public OpenTK.Graphics.Color4 BackgroundColor 
         { 
             get 
@@ -223,10 +223,10 @@ namespace NORDATIX.Program.View3D.Models
 
         public void RotateAroundViewPoint(float deltaX, float deltaY)
         {
-            const int rattlingSlider = 5;
+            const int rotationStep = 5;
             // Изменение углов камеры
-            float tempYaw = Math.Sign(deltaX) * _sensitivity * rattlingSlider;
-            float tempPitch = Math.Sign(deltaY) * _sensitivity * rattlingSlider;
+            float tempYaw = Math.Sign(deltaX) * _sensitivity * rotationStep;
+            float tempPitch = Math.Sign(deltaY) * _sensitivity * rotationStep;
 
             Yaw += tempYaw;
             Pitch -= tempPitch / 2;

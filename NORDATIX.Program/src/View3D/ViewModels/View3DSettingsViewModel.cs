@@ -132,12 +132,12 @@ namespace NORDATIX.Program.View3D.ViewModels
             _settingPath = SettingService.GetView3DSettingsFile();
             // An empty or whitespace file counts as missing and is overwritten with the current
             // values.
-            var jsonSettingData = File.ReadAllText(_settingPath)?.Trim();
-            if (!string.IsNullOrEmpty(jsonSettingData))
+            var settingsXml = File.ReadAllText(_settingPath)?.Trim();
+            if (!string.IsNullOrEmpty(settingsXml))
             {
                 try
                 {
-                    _view3DSettingsData = SettingService.Deserialize<View3DSettingsData>(jsonSettingData);
+                    _view3DSettingsData = SettingService.Deserialize<View3DSettingsData>(settingsXml);
                     MinDistance = _view3DSettingsData.MinDistance;
                     LineDistance = _view3DSettingsData.LineDistance;
                     MaxDistance = _view3DSettingsData.MaxDistance;

@@ -74,7 +74,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
                 // Removes this node from the source's followers and drops the source's line that
                 // ends at this node.
                 input.InputNode.NextNodes.Remove(this);
-                var line = input.InputNode.LinesFromOutput.FirstOrDefault(x => x.Input.Onwer == this);
+                var line = input.InputNode.LinesFromOutput.FirstOrDefault(x => x.Input.Owner == this);
                 input.InputNode.LinesFromOutput.Remove(line);
                 line?.Remove();
             }

@@ -35,7 +35,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
             _context = context;
             _projectNodes = projectNodes;
             _allInputsNodes = projectNodes.Select(x => x.node)
-                .Where(x => x is INodeWithInput && x.CanBeShowedInInputs && x.ShowInInputs)
+                .Where(x => x is INodeWithInput && x.CanBeShownInInputs && x.ShowInInputs)
                 .Cast<INodeWithInput>().ToList();
             foreach (var inputNode in _allInputsNodes)
             {

@@ -48,7 +48,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
         }
 
         /// <summary> Нод, к которому принадлежит этот порт </summary>
-        public NodeItemViewModelBase Onwer { get; set; }
+        public NodeItemViewModelBase Owner { get; set; }
 
         /// <summary> Линия, которая рисуется между нодами, если подключен нод </summary>
         public LineForNodes Line { get; set; }
@@ -90,23 +90,23 @@ namespace NORDATIX.Program.ViewModels.Nodes
         }
 
         /// <summary> Задать нод, которому порт принадлежит </summary>
-        /// <param name="onwer"> Нод, которому принадлежит порт </param>
+        /// <param name="owner"> Нод, которому принадлежит порт </param>
         /// <param name="selectInput"> Действия по выбору порта для соединения </param>
-        public void SetOnwer(NodeItemViewModelBase onwer, Action<NodeInputViewModel> selectInput)
+        public void SetOwner(NodeItemViewModelBase owner, Action<NodeInputViewModel> selectInput)
         {
-            SetOnwer(onwer);
+            SetOwner(owner);
             _selectInput = selectInput;
-            // SelectInputCommand exists only after this overload. The one-argument SetOnwer leaves
+            // SelectInputCommand exists only after this overload. The one-argument SetOwner leaves
             // it null.
             SelectInputCommand = new RelayCommand<object>(SelectInput);
         }
 
 
         /// <summary> Задать нод, которому порт принадлежит </summary>
-        /// <param name="onwer"> Нод, которому принадлежит порт </param>
-        public void SetOnwer(NodeItemViewModelBase onwer)
+        /// <param name="owner"> Нод, которому принадлежит порт </param>
+        public void SetOwner(NodeItemViewModelBase owner)
         {
-            Onwer = onwer;
+            Owner = owner;
         }
 
         /// <summary> Задать представление порта </summary>

@@ -102,7 +102,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
                 App.ShowInputChanged?.Invoke();
             }
         }
-        public bool CanBeShowedInInputs { get; protected set; }
+        public bool CanBeShownInInputs { get; protected set; }
         public string HideFromInputsCommandView => ShowInInputs ? "Скрыть" : "Показать";
 
         public bool IsExecuted { get; protected set; }
@@ -140,11 +140,11 @@ namespace NORDATIX.Program.ViewModels.Nodes
             Name = nodeInfo.NodeName;
             // Only blocks with no inputs at construction may appear in the inputs list; adding any
             // input later clears this through the CollectionChanged handler below.
-            CanBeShowedInInputs = ViewInputs.Count == 0;
-            ShowInInputs = CanBeShowedInInputs;
+            CanBeShownInInputs = ViewInputs.Count == 0;
+            ShowInInputs = CanBeShownInInputs;
             foreach (var input in ViewInputs)
             {
-                input.SetOnwer(this, selectInput);
+                input.SetOwner(this, selectInput);
             }
             // Inputs added after construction must also learn their owner, otherwise their
             // selection callback would not point back to this block.
@@ -158,9 +158,9 @@ namespace NORDATIX.Program.ViewModels.Nodes
                 }
                 foreach (NodeInputViewModel input in e.NewItems)
                 {
-                    input.SetOnwer(this, selectInput);
+                    input.SetOwner(this, selectInput);
                 }
-                CanBeShowedInInputs = false;
+                CanBeShownInInputs = false;
 
             });
 
@@ -296,7 +296,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
                 input.InputNode?.NextNodes.Remove(this);
                 // Lines from the upstream output that end on this block are dropped from its list
                 // so later position updates skip them.
-                input.InputNode?.LinesFromOutput.RemoveAll(x => x.Input.Onwer == this);
+                input.InputNode?.LinesFromOutput.RemoveAll(x => x.Input.Owner == this);
                 input.RemoveInput();
             }
 

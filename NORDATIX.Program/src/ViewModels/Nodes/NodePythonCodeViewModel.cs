@@ -119,10 +119,10 @@ namespace NORDATIX.Program.ViewModels.Nodes
             // ParentBorder exist.
             NodeItemView.Loaded += (s, e) =>
             {
-                MenuItem OpenScriptEditMenu = new MenuItem();
-                OpenScriptEditMenu.Header = "Открыть";
-                OpenScriptEditMenu.Command = OpenSctriptEditorCommand;
-                (((dynamic)NodeItemView).ParentBorder as NodeItemBorder)?.ContextMenu.Items.Add(OpenScriptEditMenu);
+                MenuItem openScriptEditorMenu = new MenuItem();
+                openScriptEditorMenu.Header = "Открыть";
+                openScriptEditorMenu.Command = OpenSctriptEditorCommand;
+                (((dynamic)NodeItemView).ParentBorder as NodeItemBorder)?.ContextMenu.Items.Add(openScriptEditorMenu);
             };
 
         }
@@ -198,7 +198,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
 
             input.InputNode.NextNodes.Remove(this);
 
-            LineForNodes line = input.InputNode.LinesFromOutput.FirstOrDefault(x => x.Input.Onwer == this);
+            LineForNodes line = input.InputNode.LinesFromOutput.FirstOrDefault(x => x.Input.Owner == this);
             input.InputNode.LinesFromOutput.Remove(line);
             line?.Remove();
         }

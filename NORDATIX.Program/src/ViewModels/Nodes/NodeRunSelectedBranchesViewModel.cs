@@ -68,7 +68,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
                 if (input.IsFree)
                     return;
                 input.InputNode.NextNodes.Remove(this);
-                var line = input.InputNode.LinesFromOutput.FirstOrDefault(x => x.Input.Onwer == this);
+                var line = input.InputNode.LinesFromOutput.FirstOrDefault(x => x.Input.Owner == this);
                 input.InputNode.LinesFromOutput.Remove(line);
                 line?.Remove();
             }

@@ -29,13 +29,13 @@ namespace NORDATIX.Program.View3D.Models.Elements
             : base(id, viewPoint, PrimitiveType.Triangles, MeshGenerator.CreateExtrusion(profiles), ShaderFactory.PLACE_ELEMENT_SHADER_NAME, shaderFactory.ExtrusionColor, camera, shaderFactory)
         {
             Profiles = profiles;
-            FullEdges(profiles);
+            CollectEdges(profiles);
         }
 
         /// <summary>
         /// Собрать рёбра фигур
         /// </summary>
-        private void FullEdges(List<Figure> profiles)
+        private void CollectEdges(List<Figure> profiles)
         {
             // Each neighbouring pair of profiles adds both outlines and one connecting line per
             // matching vertex index.

@@ -23,7 +23,7 @@ namespace NORDATIX.Program.View3D.Models.Shaders
             var shaderString = string.Empty;
             // Each shader file is read from the embedded resources only once and later calls
             // return the cached text.
-            if (_shaderCach.TryGetValue(fileName, out shaderString)) return shaderString;
+            if (_shaderCache.TryGetValue(fileName, out shaderString)) return shaderString;
             Assembly assembly = Assembly.GetExecutingAssembly();
             // The resource is found by suffix, so the first name ending in fileName wins; if none
             // matches, resourceName is null.
@@ -32,7 +32,7 @@ namespace NORDATIX.Program.View3D.Models.Shaders
             using (StreamReader reader = new StreamReader(stream))
             {
                 shaderString = reader.ReadToEnd();
-                _shaderCach[fileName] = shaderString;
+                _shaderCache[fileName] = shaderString;
                 return shaderString;
             }
         }
@@ -72,6 +72,6 @@ namespace NORDATIX.Program.View3D.Models.Shaders
             }
         }
 
-        private Dictionary<string, string> _shaderCach = new Dictionary<string, string>();
+        private Dictionary<string, string> _shaderCache = new Dictionary<string, string>();
     }
 }
