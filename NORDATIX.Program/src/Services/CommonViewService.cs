@@ -141,7 +141,7 @@ namespace NORDATIX.Program.Services
             {
                 try
                 {
-                    var url = "https://app-portal.example/api/version/desktop";
+                    var url = $"{Constants.HOST}api/version/desktop";
                     var response = await client.GetAsync(url);
                     if (response.StatusCode == System.Net.HttpStatusCode.OK)
                     {
@@ -163,7 +163,7 @@ namespace NORDATIX.Program.Services
                             var fullPath = Path.Combine(tempPath, installerFileName);
                             using (System.Net.WebClient wc = new())
                             {
-                                wc.DownloadFile($"https://app-portal.example/{actualVersionInfo.LoadLink}", fullPath);
+                                wc.DownloadFile($"{Constants.HOST}{actualVersionInfo.LoadLink}", fullPath);
                             }
                             if (CommonViewService.Ask($"Установка NORDATIX {actualVersionInfo.Number}", "Для корректной установки закройте приложения, которые используют NORDATIX", System.Windows.MessageBoxButton.OK) == System.Windows.MessageBoxResult.OK)
                                 System.Diagnostics.Process.Start(fullPath);

@@ -42,7 +42,7 @@ namespace NORDATIX.Program.Services
                 if (string.IsNullOrEmpty(manifestFolder))
                 { 
                     //Загрузка из папки программы
-                    manifestFolder = SettingService.GetNodePacksPath("NodePacks");
+                    manifestFolder = SettingService.GetNodePacksPath(Constants.PATH_TO_INNER_NODES);
                 }
                 pathAssem = Path.Combine(manifestFolder, nodeInfo.PathAssembly);
             }
@@ -245,7 +245,7 @@ namespace NORDATIX.Program.Services
                     CoderName = "Ivan Petrov",
                     NodeName = "Number",
                     Text = "Нод для ввода чисел",
-                    Folder="Общие"
+                    Folder=Constants.VIEW_COMMON_FOLDER_NAME
                 },
                 new NodeInfo()
                 {
@@ -254,7 +254,7 @@ namespace NORDATIX.Program.Services
                     CoderName = "Ivan Petrov",
                     NodeName = "NumberSlider",
                     Text = "Нод для ввода чисел с помощью слайдера",
-                    Folder="Общие"
+                    Folder=Constants.VIEW_COMMON_FOLDER_NAME
 
                 },
                 new NodeInfo()
@@ -264,7 +264,7 @@ namespace NORDATIX.Program.Services
                     CoderName = "Ivan Petrov",
                     NodeName = "Text",
                     Text = "Нод для ввода текста",
-                    Folder="Общие"
+                    Folder=Constants.VIEW_COMMON_FOLDER_NAME
 
                 },
                 new NodeInfo()
@@ -274,7 +274,7 @@ namespace NORDATIX.Program.Services
                     CoderName = "Ivan Petrov",
                     NodeName = "Bool",
                     Text = "Да/Нет",
-                    Folder="Общие"
+                    Folder=Constants.VIEW_COMMON_FOLDER_NAME
 
                 },
                 new NodeInfo()
@@ -284,7 +284,7 @@ namespace NORDATIX.Program.Services
                     CoderName = "Ivan Petrov",
                     NodeName = "List",
                     Text = "Создание списков",
-                    Folder="Общие"
+                    Folder=Constants.VIEW_COMMON_FOLDER_NAME
 
                 },
                 new NodeInfo()
@@ -294,7 +294,7 @@ namespace NORDATIX.Program.Services
                     CoderName = "Ivan Petrov",
                     NodeName = "Python",
                     Text = "Создание нода с помощью языка IronPython",
-                    Folder="Общие"
+                    Folder=Constants.VIEW_COMMON_FOLDER_NAME
 
                 },
                 new NodeInfo()
@@ -304,7 +304,7 @@ namespace NORDATIX.Program.Services
                     CoderName = "Ivan Petrov",
                     NodeName = "Func",
                     Text = "Создание действия из нода для передачи в нод цикл",
-                    Folder="Общие"
+                    Folder=Constants.VIEW_COMMON_FOLDER_NAME
 
                 },
                 new NodeInfo()
@@ -314,7 +314,7 @@ namespace NORDATIX.Program.Services
                     CoderName = "Ivan Petrov",
                     NodeName = "Watch",
                     Text = "Просмотр результата",
-                    Folder="Общие"
+                    Folder=Constants.VIEW_COMMON_FOLDER_NAME
 
                 },
                 new NodeInfo()
@@ -324,7 +324,7 @@ namespace NORDATIX.Program.Services
                     CoderName = "Ivan Petrov",
                     NodeName = "RunBranch",
                     Text = "Запуск ветки",
-                    Folder="Общие"
+                    Folder=Constants.VIEW_COMMON_FOLDER_NAME
 
                 },
                 new NodeInfo()
@@ -334,7 +334,7 @@ namespace NORDATIX.Program.Services
                     CoderName = "Ivan Petrov",
                     NodeName = "RunBranches",
                     Text = "Запуск выбранных веток",
-                    Folder="Общие"
+                    Folder=Constants.VIEW_COMMON_FOLDER_NAME
 
                 },
                 new NodeInfo()
@@ -344,17 +344,17 @@ namespace NORDATIX.Program.Services
                     CoderName = "Ivan Petrov",
                     NodeName = "ConsoleLog",
                     Text = "Запись информации в консоль",
-                    Folder="Общие"
+                    Folder=Constants.VIEW_COMMON_FOLDER_NAME
 
                 }
             };
             // Its name must match the Folder value of each built-in entry so that manifests naming
             // the same folder merge into it.
-            var defaultFolder = new NodeFolder("Общие", defaultNodes);
+            var defaultFolder = new NodeFolder(Constants.VIEW_COMMON_FOLDER_NAME, defaultNodes);
             allNodes.Add(defaultFolder);
             
 
-            var allManifests = GetAllNodePacksManifests("NodePacks");
+            var allManifests = GetAllNodePacksManifests(Constants.PATH_TO_INNER_NODES);
             if (allManifests.Any())
             {
                 foreach (var manifestItem in allManifests)
@@ -365,7 +365,7 @@ namespace NORDATIX.Program.Services
 
             // User manifests are handled like program packs, but each entry's relative assembly
             // path resolves against the user folder.
-            var pathFiles = Directory.GetFiles(SettingService.GetUserNodePacksPath(), "*.nodeitem");
+            var pathFiles = Directory.GetFiles(SettingService.GetUserNodePacksPath(), Constants.MANIFEST_PATTERN);
             if (pathFiles.Any())
             {
                 foreach (var manifestItemInUserFolder in pathFiles)
@@ -374,7 +374,7 @@ namespace NORDATIX.Program.Services
                 }
             }
 
-            var userScriptNodePaths = Directory.GetFiles(SettingService.GetUserNodeFromScriptsPath(), "*.nvproj");
+            var userScriptNodePaths = Directory.GetFiles(SettingService.GetUserNodeFromScriptsPath(), Constants.FILE_FORMAT_PATTERN);
             if (userScriptNodePaths.Any())
             {
                 var scriptNodes = new List<INodeItemFolder>();
@@ -388,12 +388,12 @@ namespace NORDATIX.Program.Services
                         NodeType = NodeType.Project,
                         ViewType = NodeViewType.Hide,
                         NodeName = nameFile,
-                        Folder="SCRIPTS",
+                        Folder=Constants.VIEW_SCRIPTS_FOLDER_NAME,
                         PathAssembly = nodePathItem
                     };
                     scriptNodes.Add(nodeInfo);
                 }
-                var scriptFolder = new NodeFolder("SCRIPTS", scriptNodes);
+                var scriptFolder = new NodeFolder(Constants.VIEW_SCRIPTS_FOLDER_NAME, scriptNodes);
                 allNodes.Add(scriptFolder);
             }
 
@@ -405,7 +405,7 @@ namespace NORDATIX.Program.Services
 
         private string[] GetAllNodePacksManifests(string localManifestsFolderPath)
         {
-            return Directory.GetFiles(SettingService.GetNodePacksPath(localManifestsFolderPath), "*.nodeitem");
+            return Directory.GetFiles(SettingService.GetNodePacksPath(localManifestsFolderPath), Constants.MANIFEST_PATTERN);
         }
 
         /// <summary>

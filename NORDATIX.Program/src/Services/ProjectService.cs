@@ -23,7 +23,7 @@ namespace NORDATIX.Program.Services
             _recentFilesDB = SettingService.GetRecentsFilePath();
             if (!File.Exists(_recentFilesDB))
                 File.Create(_recentFilesDB).Dispose();
-            _securityService = new SecurityService("secrete");
+            _securityService = new SecurityService(Constants.FILE_SECRETE);
         }
 
         public void RemovePath(string path)
@@ -41,7 +41,7 @@ namespace NORDATIX.Program.Services
         {
             if (string.IsNullOrEmpty(filePath))
             {
-                filePath = SaveFile("nvproj");
+                filePath = SaveFile(Constants.FILE_FORMAT);
                 if (string.IsNullOrEmpty(filePath))
                     return filePath;
             }

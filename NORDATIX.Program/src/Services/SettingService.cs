@@ -9,12 +9,12 @@ namespace NORDATIX.Program.Services
     {
         public static string[] GetLibsPaths()
         {
-            return File.ReadAllLines(Path.Combine(GetSettingsPath(), "libs_path.txt"));
+            return File.ReadAllLines(Path.Combine(GetSettingsPath(), Constants.LIBS_PATHS_FILE));
         }
 
         public static string GetView3DSettingsFile() 
         { 
-            var filePath = Path.Combine(GetProgramDataFolder(), "view3Dset.txt");
+            var filePath = Path.Combine(GetProgramDataFolder(), Constants.VIEW3D_SETTINGS_PATHS_FILE);
             if (!File.Exists(filePath))
             {
                 using (File.Create(filePath)) { }
@@ -24,17 +24,17 @@ namespace NORDATIX.Program.Services
 
         public static string GetRecentsFilePath()
         {
-            return Path.Combine(GetProgramDataFolder(), "recentsfiles.txt");
+            return Path.Combine(GetProgramDataFolder(), Constants.RECENT_PROJECTS_PATHS_FILE);
         }
 
         public static string GetUserFromCache()
         {
-            return Path.Combine(GetProgramDataFolder(), "userset.txt");
+            return Path.Combine(GetProgramDataFolder(), Constants.USER_SET_FILE);
         }
 
         private static string GetSettingsPath()
         {
-            return Path.Combine(GetAppFolder(), "Settings");
+            return Path.Combine(GetAppFolder(), Constants.FOLDER_SETTINGS_NAME);
         }
 
         public static string GetNodePacksPath(string nodeFolder)
@@ -44,14 +44,14 @@ namespace NORDATIX.Program.Services
 
         public static string GetUserNodePacksPath()
         {
-            var folder = $"{GetProgramDataFolder()}\\framework4.8/libs";
+            var folder = $"{GetProgramDataFolder()}\\{Constants.FOLDER_TO_USERS_NODES}";
             Directory.CreateDirectory(folder);
             return folder;
         }
 
         public static string GetUserNodeFromScriptsPath()
         {
-            var folder = $"{GetProgramDataFolder()}\\framework4.8/scripts";
+            var folder = $"{GetProgramDataFolder()}\\{Constants.FOLDER_TO_USERS_NODES_SCRIPTS}";
             Directory.CreateDirectory(folder);
             return folder;
         }
@@ -86,7 +86,7 @@ namespace NORDATIX.Program.Services
 
         private static string GetProgramDataFolder()
         {
-            var dataFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\NORDATIX";
+            var dataFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\" + Constants.APP_NAME;
             Directory.CreateDirectory(dataFolder);
             return dataFolder;
         }

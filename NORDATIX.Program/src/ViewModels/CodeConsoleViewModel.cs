@@ -1,5 +1,6 @@
 using System;
 using NORDATIX.API.Common;
+using NORDATIX.Program.Services;
 
 namespace NORDATIX.Program.ViewModels {
     public class CodeConsoleViewModel : ViewModelBase {
@@ -11,7 +12,7 @@ namespace NORDATIX.Program.ViewModels {
         }
 
         void Reset() {
-            Console = "...консоль...";
+            Console = Constants.Code_Console_StartStr;
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using NORDATIX.API.Common;
+using NORDATIX.Program.Services;
 using System;
 
 namespace NORDATIX.Program.ViewModels {
@@ -17,7 +18,7 @@ namespace NORDATIX.Program.ViewModels {
         }
 
         void Reset() {
-            Console = "...консоль...";
+            Console = Constants.Code_Console_StartStr;
         }
 
         /// <summary>

@@ -329,8 +329,8 @@ namespace NORDATIX.Program.ViewModels
                 _lastNodePosition_Top = offsetY;
             }
 
-            _lastNodePosition_Top += 20;
-            _lastNodePosition_Left += 20;
+            _lastNodePosition_Top += Constants.NODE_START_POSITION_TOP;
+            _lastNodePosition_Left += Constants.NODE_START_POSITION_LEFT;
 
             _lastCreatedNode = CreateNodeViewElement(node, _lastNodePosition_Top, _lastNodePosition_Left);
 
@@ -346,8 +346,8 @@ namespace NORDATIX.Program.ViewModels
         {
             var canvasMousePosition = e.GetPosition(_nodePlacement);
 
-            _lastNodePosition_Left = canvasMousePosition.X - 100;
-            _lastNodePosition_Top = canvasMousePosition.Y - 50;
+            _lastNodePosition_Left = canvasMousePosition.X - Constants.LEFT_OFFSET_BY_NODE_HALF_WIDTH;
+            _lastNodePosition_Top = canvasMousePosition.Y - Constants.LEFT_OFFSET_BY_NODE_HEIGHT;
 
             _lastCreatedNode = CreateNodeViewElement(node, _lastNodePosition_Top, _lastNodePosition_Left);
 

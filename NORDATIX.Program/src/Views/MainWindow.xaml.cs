@@ -1,4 +1,5 @@
 using NORDATIX.API.Nodes;
+using NORDATIX.Program.Services;
 using NORDATIX.Program.ViewModels;
 using NORDATIX.Program.ViewModels.Nodes;
 using System;
@@ -21,8 +22,8 @@ namespace NORDATIX.Program.Views
 {
 	public partial class MainWindow : Window
 	{
-		private SolidColorBrush _selectionColor = (SolidColorBrush)new BrushConverter().ConvertFrom("#BDD4CE");
-		private SolidColorBrush _selectionColorContour = (SolidColorBrush)new BrushConverter().ConvertFrom("#C7D5E2");
+		private SolidColorBrush _selectionColor = (SolidColorBrush)new BrushConverter().ConvertFrom(Constants.COLOR_LIGHT_GREEN);
+		private SolidColorBrush _selectionColorContour = (SolidColorBrush)new BrushConverter().ConvertFrom(Constants.COLOR_BLUE);
 		private Point? _lastCenterPositionOnTarget;
 		private Point? _lastMousePositionOnTarget;
 		private Point? _lastDragPoint;
@@ -159,8 +160,8 @@ namespace NORDATIX.Program.Views
 				// 0.2.
 				if (System.Math.Round(scaleTransform.ScaleX, 2) > deltaScale && System.Math.Round(scaleTransform.ScaleY, 2) > deltaScale)
 				{
-					scaleTransform.ScaleX -= 0.1;
-					scaleTransform.ScaleY -= 0.1;
+					scaleTransform.ScaleX -= deltaScale;
+					scaleTransform.ScaleY -= deltaScale;
 				}
 			}
 

@@ -1,4 +1,5 @@
 using NORDATIX.API.Geometry;
+using NORDATIX.Program.Services;
 using NORDATIX.Program.View3D.ViewModels;
 using OpenTK;
 using OpenTK.Graphics;
@@ -147,7 +148,7 @@ namespace NORDATIX.Program.View3D.Models
         public static Vector3 ConvertPoint(XYZ viewPoint)
         {
             // 304.8 mm is one foot. For example, (304.8, 609.6, 914.4) mm becomes (1, 3, 2).
-            return new Vector3((float)viewPoint.X / 304.8f, (float)viewPoint.Z / 304.8f, (float)viewPoint.Y / 304.8f);
+            return new Vector3((float)viewPoint.X / Constants.CONVERT_NUM_VALUE, (float)viewPoint.Z / Constants.CONVERT_NUM_VALUE, (float)viewPoint.Y / Constants.CONVERT_NUM_VALUE);
         }
 
         /// <summary>
@@ -157,7 +158,7 @@ namespace NORDATIX.Program.View3D.Models
         public XYZ GetPositionInXYZ()
         {
             // Inverse of ConvertPoint: (1, 3, 2) becomes (304.8, 609.6, 914.4) mm.
-            return new XYZ(Position.X * 304.8f, Position.Z * 304.8f, Position.Y * 304.8f);
+            return new XYZ(Position.X * Constants.CONVERT_NUM_VALUE, Position.Z * Constants.CONVERT_NUM_VALUE, Position.Y * Constants.CONVERT_NUM_VALUE);
         }
 
         #endregion 
@@ -204,7 +205,7 @@ namespace NORDATIX.Program.View3D.Models
         /// <summary>
         /// 100 mm / 304.8 ≈ 0.328 OpenGL units per step.
         /// </summary>
-        private float _sensitivity => _sensitivityMM / 304.8f;
+        private float _sensitivity => _sensitivityMM / Constants.CONVERT_NUM_VALUE;
         private float _sensitivityMM = 100;
 
         public Vector3 LightPosition

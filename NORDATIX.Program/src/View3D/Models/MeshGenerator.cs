@@ -166,7 +166,7 @@ namespace NORDATIX.Program.View3D.Models
             // (segments+1)² vertices, because the j = segments column repeats j = 0 to close the
             // seam. Each vertex has six floats, as CreateTriangle writes them. For example,
             // segments = 4 gives 25 vertices, 150 floats and 96 indices.
-            var vertices = new float[(segments + 1) * (segments + 1) * 6];
+            var vertices = new float[(segments + 1) * (segments + 1) * MESH_DATA_LINE_LENGTH];
             var indices = new int[segments * segments * 6];
 
             // The centre is converted from millimetres, but the radius is added as is, in OpenGL
@@ -180,7 +180,7 @@ namespace NORDATIX.Program.View3D.Models
                 for (int j = 0; j <= segments; j++)
                 {
                     float phi = j / (float)segments * MathHelper.Pi * 2;
-                    int index = (i * (segments + 1) + j) * 6;
+                    int index = (i * (segments + 1) + j) * MESH_DATA_LINE_LENGTH;
                     float x = radius * (float)Math.Sin(theta) * (float)Math.Cos(phi) + centerVector.X;
                     float y = radius * (float)Math.Cos(theta) + centerVector.Y;
                     float z = radius * (float)Math.Sin(theta) * (float)Math.Sin(phi) + centerVector.Z;

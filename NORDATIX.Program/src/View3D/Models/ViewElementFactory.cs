@@ -1,6 +1,7 @@
 using NORDATIX.API.Geometry;
 using NORDATIX.API.Geometry.Interfaces;
 using NORDATIX.Program.Models;
+using NORDATIX.Program.Services;
 using NORDATIX.Program.View3D.Models.Elements;
 using NORDATIX.Program.View3D.Models.Shaders;
 using System;
@@ -89,7 +90,7 @@ namespace NORDATIX.Program.View3D.Models
             // The radius arrives in millimetres and is divided by 304.8, the number of millimetres
             // in a foot, so the view works in feet: 304.8 mm gives 1.0 and 50 mm gives about
             // 0.164.
-            float radius3d = (float)radius / 304.8f;
+            float radius3d = (float)radius / Constants.CONVERT_NUM_VALUE;
             // The sphere is built with 100 segments and with isPoint set to false.
             ElementView3D result = new SphereView3D(point, false, radius3d, 100, camera, shaderFactory);
             return result;

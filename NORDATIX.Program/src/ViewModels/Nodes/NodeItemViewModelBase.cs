@@ -47,7 +47,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
             }
         }
 
-        private string _errorMsg = "Все ок";
+        private string _errorMsg = Constants.Code_Succeeded;
         public string ErrorMsg
         {
             get => _errorMsg;
@@ -231,7 +231,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
                 // IsExecuted is set only after Execute returns, so a failed block runs again the
                 // next time it is asked.
                 IsExecuted = true;
-                ErrorMsg = "Все ок";
+                ErrorMsg = Constants.Code_Succeeded;
                 IsFailed = false;
             }
             catch (Exception e)

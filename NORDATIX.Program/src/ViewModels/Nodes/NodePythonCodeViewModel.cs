@@ -120,7 +120,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
             NodeItemView.Loaded += (s, e) =>
             {
                 MenuItem openScriptEditorMenu = new MenuItem();
-                openScriptEditorMenu.Header = "Открыть";
+                openScriptEditorMenu.Header = Constants.CodeView_Open;
                 openScriptEditorMenu.Command = OpenSctriptEditorCommand;
                 (((dynamic)NodeItemView).ParentBorder as NodeItemBorder)?.ContextMenu.Items.Add(openScriptEditorMenu);
             };
@@ -232,11 +232,11 @@ namespace NORDATIX.Program.ViewModels.Nodes
             var paths = SettingService.GetLibsPaths();
             engine.SetSearchPaths(paths);
             var variables = new Dictionary<string, object>();
-            variables.Add("Context", _context);
-            variables.Add("Inputs", inputParams);
-            variables.Add("Result", _resultView);
-            variables.Add("Console", ConsoleView);
-            variables.Add("CAD", _cadContext);
+            variables.Add(Constants.Code_ContextName, _context);
+            variables.Add(Constants.Code_Inputs, inputParams);
+            variables.Add(Constants.Code_Result, _resultView);
+            variables.Add(Constants.Code_Console, ConsoleView);
+            variables.Add(Constants.Code_CAD, _cadContext);
             ScriptScope scope = engine.CreateScope(variables);
             // Cleared before the run, so a script that never calls Result.Set outputs no value.
             OutValue = null;

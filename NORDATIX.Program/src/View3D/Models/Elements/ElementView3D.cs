@@ -87,11 +87,11 @@ namespace NORDATIX.Program.View3D.Models.Elements
             GL.EnableVertexAttribArray(aPositionLocation); // Указываем, что используем атрибут aPosition
             // The stride is 6 floats (24 bytes) with position at offset 0 and the normal at 3
             // floats (12 bytes).
-            GL.VertexAttribPointer(aPositionLocation, 3, VertexAttribPointerType.Float, false, 6 * sizeof(float), 0);
+            GL.VertexAttribPointer(aPositionLocation, 3, VertexAttribPointerType.Float, false, MeshGenerator.MESH_DATA_LINE_LENGTH * sizeof(float), 0);
 
             var normalAttributeLocation = Shader.GetAttribLocation("aNormal");
             GL.EnableVertexAttribArray(normalAttributeLocation);
-            GL.VertexAttribPointer(normalAttributeLocation, 3, VertexAttribPointerType.Float, false, 6 * sizeof(float), 3 * sizeof(float));
+            GL.VertexAttribPointer(normalAttributeLocation, 3, VertexAttribPointerType.Float, false, MeshGenerator.MESH_DATA_LINE_LENGTH * sizeof(float), 3 * sizeof(float));
 
             // The uniforms are set once here; Render only refreshes the matrices and the light and
             // view positions.
