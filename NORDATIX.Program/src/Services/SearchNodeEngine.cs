@@ -87,8 +87,7 @@ namespace NORDATIX.Program.Services
             if (string.IsNullOrEmpty(nodeName.Trim()))
             {
                 // An empty or blank query shows the full folder tree again.
-                var tree = new ObservableCollection<INodeItemFolder>(_allNodeFolders);
-                _resultRef = tree;
+                _resultRef = new ObservableCollection<INodeItemFolder>(_allNodeFolders);
                 _setNewResult.Invoke(_resultRef);
                 return;
             }
@@ -97,8 +96,7 @@ namespace NORDATIX.Program.Services
             // if its search has not finished.
             if (_cache.ContainsKey(nodeName))
             {
-                var tree = new ObservableCollection<INodeItemFolder>(_cache[nodeName]);
-                _resultRef = tree;
+                _resultRef = new ObservableCollection<INodeItemFolder>(_cache[nodeName]);
                 _setNewResult.Invoke(_resultRef);
                 return;
             }

@@ -678,7 +678,7 @@ namespace NORDATIX.Program.View3D
         private void OnResize()
         {
             OpenTK.Graphics.OpenGL.GL.Viewport(0, 0, _control.Width, _control.Height);
-            _camera.AspectRatio = (float)(Convert.ToDouble(_control.Width) / Convert.ToDouble(_control.Height));
+            _camera.AspectRatio = _control.Width / (float)_control.Height;
             UpdateView = true;
         }
     }

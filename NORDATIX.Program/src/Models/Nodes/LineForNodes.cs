@@ -73,8 +73,8 @@ namespace NORDATIX.Program.Models.Nodes
 
             BezierSegment bezierSegment = new BezierSegment();
             double xDiff = endPoint.X - startPoint.X;
-            bezierSegment.Point1 = new Point(secondPoint.X + xDiff * 1 / 2, secondPoint.Y);
-            bezierSegment.Point2 = new Point(beforeEndingPoint.X - xDiff * 1 / 2, beforeEndingPoint.Y);
+            bezierSegment.Point1 = new Point(secondPoint.X + xDiff / 2, secondPoint.Y);
+            bezierSegment.Point2 = new Point(beforeEndingPoint.X - xDiff / 2, beforeEndingPoint.Y);
             bezierSegment.Point3 = beforeEndingPoint;
             pathFigure.Segments.Add(bezierSegment);
 

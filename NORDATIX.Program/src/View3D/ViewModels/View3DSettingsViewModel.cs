@@ -196,8 +196,7 @@ namespace NORDATIX.Program.View3D.ViewModels
         private void UpdateColor()
         {
             // Alpha is always 255 here, matching BackgroundColor_A.
-            var brush = new SolidColorBrush(Color.FromRgb(BackgroundColor_R, BackgroundColor_G, BackgroundColor_B));
-            BackgroundColor = brush;
+            BackgroundColor = new SolidColorBrush(Color.FromRgb(BackgroundColor_R, BackgroundColor_G, BackgroundColor_B));
         }
     }
 }

@@ -97,8 +97,8 @@ namespace NORDATIX.Program.ViewModels.Nodes
                 else
                 {
                     node.ExecuteNode();
-                    // A connected node's result must be a NodeControl, or the cast throws.
-                    results.Add(((NodeControl)node.Result).Value);
+                    // A connected node must have a result, or this throws.
+                    results.Add(node.Result.Value);
                 }
             }
 

@@ -105,11 +105,11 @@ namespace NORDATIX.Program.ViewModels.Nodes
                 {
                     if (viewInput.InputNode == null)
                     {
-                        // The argument must be a NodeControl. It fits when its ValueType is the
-                        // input's type or its value is an instance of that type, so a free input
-                        // of type object takes any value.
-                        if (((NodeControl)input).ValueType == viewInput.InputType
-                            || viewInput.InputType.IsInstanceOfType(((NodeControl)input).Value))
+                        // The argument fits when its ValueType is the input's type or its value
+                        // is an instance of that type, so a free input of type object takes any
+                        // value.
+                        if (input.ValueType == viewInput.InputType
+                            || viewInput.InputType.IsInstanceOfType(input.Value))
                         {
                             values.Add(input);
                             continue;
@@ -118,8 +118,8 @@ namespace NORDATIX.Program.ViewModels.Nodes
                     viewInput.InputNode?.ExecuteNode();
                     values.Add(viewInput.InputNode?.Result);
                 }
-                // The node's result must be a NodeControl, or the cast throws.
-                return ((NodeControl)NodeData.Node.Execute(Context, values)).Value;
+                // The node must return a result, or this throws.
+                return NodeData.Node.Execute(Context, values).Value;
             };
         }
     }

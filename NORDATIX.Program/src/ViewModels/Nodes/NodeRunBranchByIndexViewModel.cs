@@ -89,12 +89,12 @@ namespace NORDATIX.Program.ViewModels.Nodes
 
         protected override void Execute()
         {
-            // The index input must be connected and must give a NodeControl. Convert.ToInt32
+            // The index input must be connected and must give a result. Convert.ToInt32
             // rounds a fractional value to even, so 2.5 gives 2. Index 1 runs ViewInputs[2],
             // "branch 1". An index outside the branches throws ArgumentOutOfRangeException, and an
             // unconnected chosen branch throws NullReferenceException.
             ViewInputs[0].InputNode.ExecuteNode();
-            var index = Convert.ToInt32(((NodeControl)ViewInputs[0].InputNode.Result).Value);
+            var index = Convert.ToInt32(ViewInputs[0].InputNode.Result.Value);
 
             ViewInputs[_startCountInputs + index].InputNode.ExecuteNode();
             Result = ViewInputs[_startCountInputs + index].InputNode.Result;

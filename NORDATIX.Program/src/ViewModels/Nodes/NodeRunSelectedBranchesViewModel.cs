@@ -88,7 +88,7 @@ namespace NORDATIX.Program.ViewModels.Nodes
         {
             ViewInputs[0].InputNode.ExecuteNode();
             // Any sequence is taken, also one of value types such as the declared IEnumerable<int>.
-            var indexes = ((NodeControl)ViewInputs[0].InputNode.Result).Value as System.Collections.IEnumerable;
+            var indexes = ViewInputs[0].InputNode.Result.Value as System.Collections.IEnumerable;
             var results = new List<object>();
             // A repeated index runs its branch again and adds its value again. [2, 0] gives [value
             // of branch 2, value of branch 0]. An index out of range throws
@@ -103,8 +103,8 @@ namespace NORDATIX.Program.ViewModels.Nodes
                 else
                 {
                     inputNode.ExecuteNode();
-                    // A connected branch's result must be a NodeControl, or the cast throws.
-                    results.Add(((NodeControl)inputNode.Result).Value);
+                    // A connected branch must have a result, or this throws.
+                    results.Add(inputNode.Result.Value);
                 }
             }
 

@@ -85,9 +85,8 @@ namespace NORDATIX.Program.ViewModels.Nodes
 
         public override NodeItemViewModelBase Copy()
         {
-            var nodePlacement = NodePlacement;
             return new NodeWatchViewModel(NodeInfo.Copy(),
-                                        nodePlacement, _selectInput, _selectOutput, _actionAfterRecreation, _isPlaceOnView);
+                                        NodePlacement, _selectInput, _selectOutput, _actionAfterRecreation, _isPlaceOnView);
         }
 
         /// <summary>

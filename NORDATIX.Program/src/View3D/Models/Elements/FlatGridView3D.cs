@@ -30,9 +30,7 @@ namespace NORDATIX.Program.View3D.Models.Elements
             }
 
             var halfHeight = height / 2;
-            var heightStep = step;
-
-            for (var h = -halfHeight; h <= halfHeight; h += heightStep)
+            for (var h = -halfHeight; h <= halfHeight; h += step)
             {
                 // These lines span ±width/2 along X, as the lines above span ±height/2 along Y.
                 var end = new XYZ(-halfWidth, -h, 0);
