@@ -161,10 +161,8 @@ namespace NORDATIX.Program.View3D
                 }
             }
 
-            // RenderScene returns early unless UpdateView is true, so flipping it here makes the
-            // flag false after each frame; only a later assignment of true through the setter
-            // schedules the next repaint.
-            UpdateView = !UpdateView;
+            // Only a later assignment of true through the setter schedules the next repaint.
+            UpdateView = false;
 
             _control.SwapBuffers();
         }

@@ -204,20 +204,20 @@ namespace NORDATIX.Program.ViewModels
             _userService = new UserService();
             _nodesService = new NodesService();
 
-            AddNodeViewToPanelCommand = new RelayCommand<NodeInfo>(AddNodeViewToPanel, null);
-            ExecuteCodeCommand = new RelayCommand(ExecuteCode, null);
-            CreateProjectCommand = new RelayCommand(CreateProject, null);
-            OpenProjectCommand = new RelayCommand(OpenProject, null);
-            HideCodeButton = new ButtonCommandViewModel("Шифровать", new RelayCommand(HideCode, null));
-            UISetButton = new ButtonCommandViewModel("Интерфейс", new RelayCommand(UpdateUISetting, null));
-            GoBackCommand = new RelayCommand(GoBack, null);
-            GoForwardCommand = new RelayCommand(GoForward, null);
-            SaveProjectCommand = new RelayCommand(() => SaveProject(false), null);
-            SaveAsProjectCommand = new RelayCommand(() => SaveAsProject(false), null);
-            DeleteSelectedNodesCommand = new RelayCommand(DeleteSelectedNodes, null);
-            ConsoleClearCommand = new RelayCommand(() => ConsoleView.Clear(), null);
-            ConsoleOpenCommand = new RelayCommand(() => ConsoleView.SetViewMode(true), null);
-            ConsoleHideCommand = new RelayCommand(() => ConsoleView.SetViewMode(false), null);
+            AddNodeViewToPanelCommand = new RelayCommand<NodeInfo>(AddNodeViewToPanel);
+            ExecuteCodeCommand = new RelayCommand(ExecuteCode);
+            CreateProjectCommand = new RelayCommand(CreateProject);
+            OpenProjectCommand = new RelayCommand(OpenProject);
+            HideCodeButton = new ButtonCommandViewModel("Шифровать", new RelayCommand(HideCode));
+            UISetButton = new ButtonCommandViewModel("Интерфейс", new RelayCommand(UpdateUISetting));
+            GoBackCommand = new RelayCommand(GoBack);
+            GoForwardCommand = new RelayCommand(GoForward);
+            SaveProjectCommand = new RelayCommand(() => SaveProject(false));
+            SaveAsProjectCommand = new RelayCommand(() => SaveAsProject(false));
+            DeleteSelectedNodesCommand = new RelayCommand(DeleteSelectedNodes);
+            ConsoleClearCommand = new RelayCommand(() => ConsoleView.Clear());
+            ConsoleOpenCommand = new RelayCommand(() => ConsoleView.SetViewMode(true));
+            ConsoleHideCommand = new RelayCommand(() => ConsoleView.SetViewMode(false));
 
             _userUISpaceMode = new ModelView<NodeSpaceMode>("Пользовательский", NodeSpaceMode.UserUI);
             _inputsUISpaceMode = new ModelView<NodeSpaceMode>("Входные данные", NodeSpaceMode.Inputs);
@@ -285,8 +285,8 @@ namespace NORDATIX.Program.ViewModels
         /// Последний созданный нод
         /// </summary>
         NodeItemViewModelBase _lastCreatedNode;
-        double _lastNodePosition_Top;
-        double _lastNodePosition_Left;
+        double _lastNodePositionTop;
+        double _lastNodePositionLeft;
 
         /// <summary>
         /// Точка начала перемещения выделенных нодов
@@ -309,30 +309,30 @@ namespace NORDATIX.Program.ViewModels
 
             if (_lastCreatedNode != null && !_lastCreatedNode.IsRemoved)
             {
-                _lastNodePosition_Left = Canvas.GetLeft(_lastCreatedNode.NodeItemView);
-                _lastNodePosition_Top = Canvas.GetTop(_lastCreatedNode.NodeItemView);
+                _lastNodePositionLeft = Canvas.GetLeft(_lastCreatedNode.NodeItemView);
+                _lastNodePositionTop = Canvas.GetTop(_lastCreatedNode.NodeItemView);
 
-                if (_lastNodePosition_Left < offsetX || _lastNodePosition_Top < offsetY)
+                if (_lastNodePositionLeft < offsetX || _lastNodePositionTop < offsetY)
                 {
-                    _lastNodePosition_Left = offsetX;
-                    _lastNodePosition_Top = offsetY;
+                    _lastNodePositionLeft = offsetX;
+                    _lastNodePositionTop = offsetY;
                 }
-                else if (_lastNodePosition_Left > offsetX + _mainWindow.scrollViewer.ActualWidth || _lastNodePosition_Top > offsetY + _mainWindow.scrollViewer.ActualHeight)
+                else if (_lastNodePositionLeft > offsetX + _mainWindow.scrollViewer.ActualWidth || _lastNodePositionTop > offsetY + _mainWindow.scrollViewer.ActualHeight)
                 {
-                    _lastNodePosition_Left = offsetX;
-                    _lastNodePosition_Top = offsetY;
+                    _lastNodePositionLeft = offsetX;
+                    _lastNodePositionTop = offsetY;
                 }
             }
             else
             {
-                _lastNodePosition_Left = offsetX;
-                _lastNodePosition_Top = offsetY;
+                _lastNodePositionLeft = offsetX;
+                _lastNodePositionTop = offsetY;
             }
 
-            _lastNodePosition_Top += Constants.NODE_START_POSITION_TOP;
-            _lastNodePosition_Left += Constants.NODE_START_POSITION_LEFT;
+            _lastNodePositionTop += Constants.NODE_START_POSITION_TOP;
+            _lastNodePositionLeft += Constants.NODE_START_POSITION_LEFT;
 
-            _lastCreatedNode = CreateNodeViewElement(node, _lastNodePosition_Top, _lastNodePosition_Left);
+            _lastCreatedNode = CreateNodeViewElement(node, _lastNodePositionTop, _lastNodePositionLeft);
 
             var change = new ChangeCreate(_lastCreatedNode);
             RegisterChange(change);
@@ -346,10 +346,10 @@ namespace NORDATIX.Program.ViewModels
         {
             var canvasMousePosition = e.GetPosition(_nodePlacement);
 
-            _lastNodePosition_Left = canvasMousePosition.X - Constants.LEFT_OFFSET_BY_NODE_HALF_WIDTH;
-            _lastNodePosition_Top = canvasMousePosition.Y - Constants.LEFT_OFFSET_BY_NODE_HEIGHT;
+            _lastNodePositionLeft = canvasMousePosition.X - Constants.LEFT_OFFSET_BY_NODE_HALF_WIDTH;
+            _lastNodePositionTop = canvasMousePosition.Y - Constants.LEFT_OFFSET_BY_NODE_HEIGHT;
 
-            _lastCreatedNode = CreateNodeViewElement(node, _lastNodePosition_Top, _lastNodePosition_Left);
+            _lastCreatedNode = CreateNodeViewElement(node, _lastNodePositionTop, _lastNodePositionLeft);
 
             var change = new ChangeCreate(_lastCreatedNode);
             RegisterChange(change);
