@@ -17,11 +17,11 @@ namespace NORDATIX.Program.Views
         /// <summary>
         /// UserAnswer starts false, so closing the window any way other than OK reports no answer.
         /// </summary>
-        public GetLoginPasswordFromUserWidow(string text, string ok_BtnTxt)
+        public GetLoginPasswordFromUserWidow(string text, string okButtonText)
         {
             InitializeComponent();
             this.Title = text;
-            this.OK_btnTxt.Text = ok_BtnTxt;
+            this.OK_btnTxt.Text = okButtonText;
             UserAnswer = false;
             
             this.navUrl.NavigateUri = new Uri("https://vendor.example/");

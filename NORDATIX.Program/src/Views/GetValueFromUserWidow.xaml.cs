@@ -14,11 +14,11 @@ namespace NORDATIX.Program.Views
         /// Value is seeded with defaultValue because TextChanged may not report an unchanged
         /// default, so OK still returns it.
         /// </summary>
-        public GetValueFromUserWidow(string text, string ok_BtnTxt, string defaultValue)
+        public GetValueFromUserWidow(string text, string okButtonText, string defaultValue)
         {
             InitializeComponent();
             this.Title = text;
-            this.OK_btnTxt.Text = ok_BtnTxt;
+            this.OK_btnTxt.Text = okButtonText;
             this.UserAnswer = false;
 
             this.inputValue.Text    = defaultValue;
