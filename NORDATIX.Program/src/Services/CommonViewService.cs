@@ -148,7 +148,7 @@ namespace NORDATIX.Program.Services
                         using var sr = new StreamReader(await response.Content.ReadAsStreamAsync(), System.Text.Encoding.UTF8);
                         var data = sr.ReadToEnd();
                         var actualVersionInfo = System.Text.Json.JsonSerializer.Deserialize<VersionData>(data, new JsonSerializerOptions());
-                        if (actualVersionInfo.Number == "2.9.3")
+                        if (actualVersionInfo.Number == App.APP_VERSION)
                             return;
                         if (CommonViewService.Ask($"Доступна новая версия {actualVersionInfo.Number}", $"Установить?\nПоследние изменения:\n{actualVersionInfo.Text}", System.Windows.MessageBoxButton.YesNo) == System.Windows.MessageBoxResult.Yes)
                         {

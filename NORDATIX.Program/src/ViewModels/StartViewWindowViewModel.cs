@@ -32,7 +32,7 @@ namespace NORDATIX.Program.ViewModels
         /// </summary>
         private List<string> _allProjects;
 
-        public string Title => "NORDATIX 2.9.3";
+        public string Title => $"{Constants.APP_NAME} {App.APP_VERSION}";
 
         public System.Collections.ObjectModel.ObservableCollection<string> RecentProjects { get; private set; }
         public string ProjectPath

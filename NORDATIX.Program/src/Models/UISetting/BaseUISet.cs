@@ -1,3 +1,4 @@
+using NORDATIX.Program.Services;
 using NORDATIX.Program.ViewModels.Nodes;
 using System.Xml.Serialization;
 
@@ -17,9 +18,9 @@ namespace NORDATIX.Program.Models.UISetting
 		public string BorderThickness { get; set; }
 		public string BorderRadius { get; set; }
 		public string Margin { get; set; }
-		public string Background { get; set; } = "#FFFFFF";
+		public string Background { get; set; } = CommonViewService.WhiteColor;
 		public int FontWeight { get; set; } = 200;
-		public string BorderColor { get; set; } = "#FFFFFF";
+		public string BorderColor { get; set; } = CommonViewService.WhiteColor;
 		[XmlIgnore]
 		internal NodeItemViewModelBase DataContext { get; set; }
 	}
