@@ -99,8 +99,8 @@ public abstract class Figure : IViewElement, IOffsetable, IRotatable, IScalable
         }
 
         // Closing segment from the last point back to the first.
-        var polyLine = new Line(points[^1], points[0]);
-        lines.Add(polyLine);
+        var closingLine = new Line(points[^1], points[0]);
+        lines.Add(closingLine);
 
         return lines;
     }

@@ -93,21 +93,21 @@ public class XYZ : IViewElement, IOffsetable
     /// </summary>
     public static XYZ RotateAroundAxis( XYZ vector, XYZ axis, double angle )
     {
-        var u = Math.Cos( angle );
-        var _u = Math.Sin( angle );
+        var cosAngle = Math.Cos( angle );
+        var sinAngle = Math.Sin( angle );
         var (x, y, z) = (axis.X, axis.Y, axis.Z);
         var (vx, vy, vz) = (vector.X, vector.Y, vector.Z);
-        var rx = (u + ( 1 - u ) * x * x) * vx
-                + ( (1 - u) * x * y - _u * z) * vy
-                + ( (1 - u) * x * z + _u * y) * vz;
+        var rx = (cosAngle + ( 1 - cosAngle ) * x * x) * vx
+                + ( (1 - cosAngle) * x * y - sinAngle * z) * vy
+                + ( (1 - cosAngle) * x * z + sinAngle * y) * vz;
 
-        var ry = ( (1 - u) * x * y + _u * z) * vx
-                + (u + ( 1 - u ) * y * y) * vy
-                + ( (1 - u) * y * z - _u * x) * vz;
+        var ry = ( (1 - cosAngle) * x * y + sinAngle * z) * vx
+                + (cosAngle + ( 1 - cosAngle ) * y * y) * vy
+                + ( (1 - cosAngle) * y * z - sinAngle * x) * vz;
 
-        var rz = ( (1 - u) * x * z - _u * y) * vx
-                + ( (1 - u) * y * z + _u * x) * vy
-                + (u + ( 1 - u ) * z * z) * vz;
+        var rz = ( (1 - cosAngle) * x * z - sinAngle * y) * vx
+                + ( (1 - cosAngle) * y * z + sinAngle * x) * vy
+                + (cosAngle + ( 1 - cosAngle ) * z * z) * vz;
 
         return new XYZ( rx, ry, rz );
     }
