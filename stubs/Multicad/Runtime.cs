@@ -1,5 +1,5 @@
 // Stand-in for nanoCAD's managed API (assembly mapimgd): only the attributes and flags that
-// 001_NORDATIXNanocad uses. nanoCAD itself supplies the real assembly when it loads the plug-in.
+// NORDATIX.Nanocad uses. nanoCAD itself supplies the real assembly when it loads the plug-in.
 using System;
 
 namespace Multicad.Runtime
