@@ -12,7 +12,7 @@ namespace NORDATIX.Nanocad
     [ContainsCommands]
     public class StartNORDATIX
     {
-        [CommandMethod("StartNORDATIX", CommandFlags.NoCheck | CommandFlags.NoPrefix)]
+        [CommandMethod(Constants.NANOCAD_START_NORDATIX, CommandFlags.NoCheck | CommandFlags.NoPrefix)]
         public void Execute()
         {
             try 
@@ -27,7 +27,7 @@ namespace NORDATIX.Nanocad
             }
         }
 
-        [CommandMethod("AboutNORDATIX", CommandFlags.NoCheck | CommandFlags.NoPrefix)]
+        [CommandMethod(Constants.NANOCAD_ABOUT_NORDATIX, CommandFlags.NoCheck | CommandFlags.NoPrefix)]
         public void OpenAbout()
         {
             try
