@@ -16,8 +16,8 @@ public partial class App : Application
   private async void Application_Startup(object sender, StartupEventArgs e)
   {
           await Task.Delay(1500);
-          var workspaceView = new StartViewWindow(CADType.None);
+          var startWindow = new StartViewWindow(CADType.None);
           // ShowDialog blocks here until the start window closes.
-          workspaceView.ShowDialog();
+          startWindow.ShowDialog();
   }
 }
